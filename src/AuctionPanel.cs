@@ -39,7 +39,7 @@ public class AuctionPanel : BaseGmManage
         }
         // Bidding runs from day 1 to day 19; after that the start button is disabled until the
         // next month.
-        if (play.GameTime().Day >= 19)
+        if (play.GameTime().Day > 19)
         {
             if (btnStart.gameObject.activeSelf)
             {

@@ -263,8 +263,7 @@ public class Company
             industry[i].SetStaffs(0);
         }
         staffs.Num = 0;
-        // Material ids in the config are separated by ':'.
-        string[] raws=indata[typeid]["material"].Split(':');
+        string[] raws=indata[typeid]["material"].Split(';');
         for(int i=0;i<raws.Length;i++)
         {
             play.packet.ClearItem(raws[i]);
@@ -463,6 +462,8 @@ public class ProductLine : Industry
             needitem[i].Id = raw[i].Split('|')[0];
             needitem[i].Num = MyConvert.StringToInt(raw[i].Split('|')[1]);
         }
+        makeCost = MyConvert.StringToFloat(item[productId]["makecost"]);
+        makeNum = this.makeSpeed * player.GetMakeSpeedAddition(productId, data.Typeid) * data.Staffs.Num;
     }
     /// <summary>
     /// 按时间生产
@@ -553,10 +554,8 @@ public class ProductLine : Industry
                 else
                     {
 
+                        // With no stock at all, the full need is bought at the company's buy price.
                         float cost = player.GetItemBuyPrice(needitem[i].Id, com.typeid)  * needitem[i].Use;
-                        // With no stock at all, the full need is bought and the raw-purchase bonus
-                        // is applied; the partial branch above skips this bonus.
-                        cost*=player.GetMakeByRawMoneyAddition(needitem[i].Id, com.typeid);
                         com.UseMoney(cost);
                     }
             }

@@ -297,7 +297,7 @@ public class HospitalManage
         // 0, item "200" revives by hospital_revive, and otherwise the game stops.
         if (hosHp<=MaxHp*0.2f && hosHp>0)
         {
-            play.message.addMessage(play.message.messageConfig["10"]["desc"],MessageType.Commpany, "10");
+            play.message.addMessage(play.message.messageConfig["10"]["desc"],MessageType.Hospital, "10");
         }
        else if (hosHp <= 0)
         {

@@ -364,7 +364,7 @@ public class IndustryInfo : BaseGmManage
         {
             ChangPanel = GetObject<ChangeValuePanel>();
         }
-        if (changePanel.IsActive())
+        if (ChangPanel.IsActive())
         {
             ChangPanel.RefreshView();
         }

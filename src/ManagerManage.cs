@@ -241,19 +241,19 @@ public class ManagerManage
     /// </summary>
     public void Accounts()
     {
-        for (int i = 0; i < managers.Count; i++)
+        // Walked backwards, since QuitOffice removes from managers.
+        for (int i = managers.Count - 1; i >= 0; i--)
         {
-            // Once the days since LastTime pass manager_days, each call consumes one liked item,
-            // and LastTime is not reset here. A manager without a stocked item leaves.
+            // Once the days since LastTime pass manager_days, one liked item is consumed and
+            // LastTime moves on. A manager without a stocked item leaves.
             if ((play.GameTime() - ToolExent.ToDateTime(managers[i].LastTime)).Days > manager_days)
             {
                 if(play.UseCollect(ManagerConfig[managers[i].Id]["like"],1))
                 {
+                    managers[i].LastTime = ToolExent.toSaveTime(play.GameTime());
                     continue;
                 }
 
-                // QuitOffice removes from managers during this forward loop, so the next manager
-                // shifts into index i and is not checked this pass.
                 QuitOffice(managers[i]);
                 
             }

@@ -49,7 +49,7 @@ public class MessageManage {
         // for each type.
         if (id != string.Empty) {
             if (type == MessageType.Auction && !play.setting.AuctionAttion) return;
-            if (type == MessageType.Commpany && !play.setting.BuildAttention) return;
+            if (type == MessageType.House && !play.setting.BuildAttention) return;
             if (type == MessageType.Horse && !play.setting.HouseAttention) return;
             // With params given, the desc is unescaped and used as a format string, so its
             // placeholders must match the count of parma.
