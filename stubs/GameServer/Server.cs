@@ -1,0 +1,202 @@
+// Stand-in for the game's server: answers HttpManage's requests on 127.0.0.1; billing never pays.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+    public class Server
+    {
+        private const string DataPath = "/gm_server/dataserver";
+
+        private HttpListener listener;
+        private long lastAccount;
+
+        // The address it listens on, e.g. "http://127.0.0.1:8989/"; null when stopped.
+        public string Url { get; private set; }
+
+        public void Start(int port)
+        {
+            if (listener != null)
+            {
+                throw new InvalidOperationException("already started");
+            }
+            string url = "http://127.0.0.1:" + port + "/";
+            HttpListener l = new HttpListener();
+            l.Prefixes.Add(url);
+            l.Start();
+            listener = l;
+            Url = url;
+            Task.Run(() => Loop(l));
+        }
+
+        public void Stop()
+        {
+            HttpListener l = listener;
+            listener = null;
+            Url = null;
+            if (l != null)
+            {
+                l.Close();
+            }
+        }
+
+        private async Task Loop(HttpListener l)
+        {
+            while (true)
+            {
+                HttpListenerContext ctx;
+                try
+                {
+                    ctx = await l.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                _ = Task.Run(() => Handle(ctx));
+            }
+        }
+
+        private void Handle(HttpListenerContext ctx)
+        {
+            int status = 200;
+            Dictionary<string, object> reply;
+            string raw = ctx.Request.RawUrl ?? string.Empty;
+            string target = Uri.UnescapeDataString(raw);
+            if (ctx.Request.HttpMethod != "GET")
+            {
+                status = 405;
+                reply = Error("only GET is answered");
+            }
+            else if (target != DataPath && !target.StartsWith(DataPath + " "))
+            {
+                status = 404;
+                reply = Error("unknown path");
+            }
+            else
+            {
+                reply = Answer(target.Substring(DataPath.Length).Trim());
+            }
+            byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+            try
+            {
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = "application/json; charset=utf-8";
+                ctx.Response.ContentLength64 = body.Length;
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception)
+            {
+                // The client went away or the server stopped.
+            }
+        }
+
+        // Answers one request given as its JSON text.
+        private Dictionary<string, object> Answer(string json)
+        {
+            string method;
+            string param;
+            try
+            {
+                using (JsonDocument doc = JsonDocument.Parse(json))
+                {
+                    JsonElement root = doc.RootElement;
+                    if (root.ValueKind != JsonValueKind.Object
+                        || !root.TryGetProperty("method", out JsonElement m) || m.ValueKind != JsonValueKind.String
+                        || !root.TryGetProperty("params", out JsonElement p) || p.ValueKind != JsonValueKind.String)
+                    {
+                        return Error("request needs a string method and a string params");
+                    }
+                    method = m.GetString();
+                    param = p.GetString();
+                }
+            }
+            catch (JsonException)
+            {
+                return Error("request is not JSON");
+            }
+
+            switch (method)
+            {
+                case "CreateAccount":
+                    // channel$deviceId
+                    if (Parts(param, 2, 2) == null)
+                    {
+                        return Error("CreateAccount params: channel$deviceId");
+                    }
+                    return Result(Interlocked.Increment(ref lastAccount).ToString());
+                case "Login":
+                    // channel$id
+                    if (Parts(param, 2) == null)
+                    {
+                        return Error("Login params: channel$id");
+                    }
+                    return Result(new Dictionary<string, object>
+                    {
+                        { "month_card", "" },
+                        { "can_daily_charge", false }
+                    });
+                case "ChargeRequest":
+                case "ChargeVerify":
+                    // channel$id$chargeId
+                    string[] charge = Parts(param, 3);
+                    if (charge == null)
+                    {
+                        return Error(method + " params: channel$id$chargeId");
+                    }
+                    return Result(new Dictionary<string, object>
+                    {
+                        { "paid", false },
+                        { "charge_id", charge[2] }
+                    });
+                case "getCardReward":
+                    // channel$id$cardId
+                    string[] card = Parts(param, 3);
+                    if (card == null)
+                    {
+                        return Error("getCardReward params: channel$id$cardId");
+                    }
+                    return Result(new Dictionary<string, object>
+                    {
+                        { "claimed", false },
+                        { "card_id", card[2] }
+                    });
+                case "ChargeGetReward":
+                    // channel$id$chargeId$amount
+                    if (Parts(param, 4) == null)
+                    {
+                        return Error("ChargeGetReward params: channel$id$chargeId$amount");
+                    }
+                    return Result(new Dictionary<string, object>
+                    {
+                        { "acknowledged", true }
+                    });
+                default:
+                    return Error("unknown method");
+            }
+        }
+
+        // Splits params on '$' into exactly count parts (into at most max when given), or null.
+        private static string[] Parts(string param, int count, int max = int.MaxValue)
+        {
+            string[] parts = param.Split('$', max);
+            return parts.Length == count ? parts : null;
+        }
+
+        private static Dictionary<string, object> Result(object result)
+        {
+            return new Dictionary<string, object> { { "result", result } };
+        }
+
+        private static Dictionary<string, object> Error(string message)
+        {
+            return new Dictionary<string, object> { { "error", message } };
+        }
+    }
+}
