@@ -13,9 +13,10 @@ public class TickManage : MonoBehaviour
     private static Queue<System.Action> queue = new Queue<System.Action>();
     private static Tick deaultTick;
     /// <summary>
-    /// How many of the queued actions were queued by the end of the runner's last frame.
+    /// How many actions at the front of the queue were queued before the frame of markTime.
     /// </summary>
     private static int readyNum;
+    private static float markTime = -1;
 
     /// <summary>
     /// The shared Tick of the UI timers; it always plays.
@@ -40,6 +41,7 @@ public class TickManage : MonoBehaviour
         get
         {
             CheckRunner();
+            MarkFrame();
             return queue;
         }
     }
@@ -64,8 +66,21 @@ public class TickManage : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Once the frame time has moved on, everything queued so far is from an earlier frame.
+    /// </summary>
+    private static void MarkFrame()
+    {
+        if (markTime != Time.time)
+        {
+            markTime = Time.time;
+            readyNum = queue.Count;
+        }
+    }
+
     private void Update()
     {
+        MarkFrame();
         while (readyNum > 0 && queue.Count > 0)
         {
             readyNum--;
@@ -76,7 +91,6 @@ public class TickManage : MonoBehaviour
         {
             nowTicks[i].Update(Time.deltaTime);
         }
-        readyNum = queue.Count;
     }
 
     private void OnDestroy()
@@ -88,5 +102,6 @@ public class TickManage : MonoBehaviour
         queue.Clear();
         deaultTick = null;
         readyNum = 0;
+        markTime = -1;
     }
 }

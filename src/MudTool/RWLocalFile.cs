@@ -20,7 +20,6 @@ namespace MudTool
         /// </summary>
         public static void SaveString(string str, string dir, string name)
         {
-            Directory.CreateDirectory(dir);
             File.WriteAllText(dir + "/" + name + ".bank", str);
             File.WriteAllText(dir + "/" + name + ".sav", str);
         }

@@ -226,8 +226,8 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        [SerializeField] internal Vector3 m_LocalPosition;
-        [SerializeField] internal Vector3 m_LocalScale = Vector3.one;
+        [field: SerializeField] public Vector3 localPosition { get; set; }
+        [field: SerializeField] public Vector3 localScale { get; set; } = Vector3.one;
         internal Transform m_Parent;
         internal readonly List<Transform> children = new List<Transform>();
 
@@ -246,22 +246,10 @@ namespace UnityEngine
             get { return m_Parent == null ? this : m_Parent.root; }
         }
 
-        public Vector3 localPosition
-        {
-            get { return m_LocalPosition; }
-            set { m_LocalPosition = value; }
-        }
-
         public Vector3 position
         {
-            get { return m_Parent == null ? m_LocalPosition : m_Parent.position + m_LocalPosition; }
-            set { m_LocalPosition = m_Parent == null ? value : value - m_Parent.position; }
-        }
-
-        public Vector3 localScale
-        {
-            get { return m_LocalScale; }
-            set { m_LocalScale = value; }
+            get { return m_Parent == null ? localPosition : m_Parent.position + localPosition; }
+            set { localPosition = m_Parent == null ? value : value - m_Parent.position; }
         }
 
         public Transform GetChild(int index)
@@ -361,23 +349,17 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        [SerializeField] private Vector2 m_SizeDelta = new Vector2(100, 100);
+        [field: SerializeField] public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 
         public Vector2 anchoredPosition
         {
-            get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
-            set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
-        }
-
-        public Vector2 sizeDelta
-        {
-            get { return m_SizeDelta; }
-            set { m_SizeDelta = value; }
+            get { return new Vector2(localPosition.x, localPosition.y); }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
         public Rect rect
         {
-            get { return new Rect(-m_SizeDelta.x / 2, -m_SizeDelta.y / 2, m_SizeDelta.x, m_SizeDelta.y); }
+            get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); }
         }
     }
 
@@ -421,11 +403,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
@@ -441,7 +419,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 

@@ -26,14 +26,11 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return a * d; }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).x * (a - b).x + (a - b).y * (a - b).y < 1e-10f; }
+        public static bool operator ==(Vector2 a, Vector2 b) { return (a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) < 1e-10f; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 
         public override bool Equals(object other) { return other is Vector2 v && x == v.x && y == v.y; }
         public override int GetHashCode() { return HashCode.Combine(x, y); }
-        public override string ToString() { return FormattableString.Invariant($"({x:F2}, {y:F2})"); }
     }
 
     public struct Vector3
@@ -67,7 +64,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector3 v && x == v.x && y == v.y && z == v.z; }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-        public override string ToString() { return FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})"); }
 
         internal static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
     }
@@ -87,16 +83,11 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1)
-        {
-        }
-
         internal static Color Lerp(Color x, Color y, float t)
         {
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
 
-        public override string ToString() { return FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})"); }
     }
 
     public struct Color32
@@ -156,11 +147,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
     }
 
     public static class Input
@@ -233,19 +220,14 @@ namespace UnityEngine
         }
     }
 
-    public interface ILogger
+    public sealed class Logger
     {
-        bool logEnabled { get; set; }
+        public bool logEnabled { get; set; } = true;
     }
 
     public static class Debug
     {
-        private sealed class Logger : ILogger
-        {
-            public bool logEnabled { get; set; } = true;
-        }
-
-        public static ILogger unityLogger { get; } = new Logger();
+        public static Logger unityLogger { get; } = new Logger();
 
         public static void Log(object message)
         {
@@ -322,17 +304,12 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        private readonly string m_Text;
-
         public TextAsset(string text)
         {
-            m_Text = text;
+            this.text = text;
         }
 
-        public string text
-        {
-            get { return m_Text; }
-        }
+        public string text { get; }
     }
 
     public static class Resources

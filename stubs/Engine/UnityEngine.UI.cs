@@ -95,20 +95,8 @@ namespace UnityEngine.UI
 {
     public class Graphic : UIBehaviour
     {
-        [SerializeField] private Color m_Color = new Color(1, 1, 1, 1);
-        [SerializeField] private bool m_RaycastTarget = true;
-
-        public Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-
-        public bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
+        [field: SerializeField] public Color color { get; set; } = new Color(1, 1, 1, 1);
+        [field: SerializeField] public bool raycastTarget { get; set; } = true;
 
         public RectTransform rectTransform
         {
@@ -129,14 +117,8 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1;
-
-        public Sprite sprite
-        {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
-        }
+        [field: SerializeField] public Sprite sprite { get; set; }
 
         public float fillAmount
         {
@@ -147,13 +129,7 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
-        [SerializeField] private bool m_Interactable = true;
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
+        [field: SerializeField] public bool interactable { get; set; } = true;
 
         public Image image
         {
@@ -162,7 +138,7 @@ namespace UnityEngine.UI
 
         public virtual bool IsInteractable()
         {
-            if (!m_Interactable)
+            if (!interactable)
             {
                 return false;
             }
@@ -297,19 +273,7 @@ namespace UnityEngine
 {
     public sealed class CanvasGroup : Component
     {
-        [SerializeField] private float m_Alpha = 1;
-        [SerializeField] private bool m_Interactable = true;
-
-        public float alpha
-        {
-            get { return m_Alpha; }
-            set { m_Alpha = System.Math.Clamp(value, 0f, 1f); }
-        }
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
+        [field: SerializeField] public float alpha { get; set; } = 1;
+        [field: SerializeField] public bool interactable { get; set; } = true;
     }
 }

@@ -144,7 +144,8 @@ namespace EngineHost
                 Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
                 assemblyCount = assemblies.Length;
                 types = new Dictionary<string, List<Type>>();
-                foreach (Assembly a in assemblies)
+                string engine = typeof(Component).Assembly.GetName().Name;
+                foreach (Assembly a in assemblies.Where(a => a == typeof(Component).Assembly || a.GetReferencedAssemblies().Any(n => n.Name == engine)))
                 {
                     Type[] all;
                     try
@@ -324,7 +325,7 @@ namespace EngineHost
             Transform t = r.node;
             foreach (string part in r.path.Split('/', StringSplitOptions.RemoveEmptyEntries))
             {
-                t = part == ".." ? t?.parent : t?.Find(part);
+                t = part == "." ? t : part == ".." ? t?.parent : t?.Find(part);
             }
             Type type = MemberType(r.member);
             if (t == null)

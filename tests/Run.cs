@@ -1,0 +1,116 @@
+// Starts the game from the Init scene as the example does, each run in its own persistent data
+// folder, and drives it through the console's own calls.
+using System;
+using System.IO;
+using EngineHost;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class Run
+{
+    public const string Start = "GameCenter/StartScene(Clone)/";
+    public const string Home = "GameCenter/HomeFrame(Clone)/";
+    public const string Hint = "GameCenter/HintPanel(Clone)/BG/";
+    public readonly string Dir;
+
+    public Run(string dir = null)
+    {
+        Dir = dir ?? Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+        Player.Reset(Dir);
+        MudTool.Unit.loginData = null;
+        Scenes.Register();
+        SceneManager.LoadScene("Init");
+        Player.Wait(4);
+    }
+
+    public PlayerInfo Play
+    {
+        get { return ObjectManage.GM.GetObject<PlayerInfo>(); }
+    }
+
+    public string Do(string line)
+    {
+        string said = Player.Execute(line);
+        Assert.Empty(Player.Exceptions);
+        return said;
+    }
+
+    public void Click(string path)
+    {
+        Assert.Equal("", Do("click " + path));
+    }
+
+    public void Wait(float seconds)
+    {
+        Do("wait " + seconds);
+    }
+
+    public string Text(string path)
+    {
+        return Player.Find(path).GetComponent<Text>().text;
+    }
+
+    public static bool Shown(string path)
+    {
+        GameObject node = Player.Find(path);
+        for (Transform t = node == null ? null : node.transform; t != null; t = t.parent)
+        {
+            if (!t.gameObject.activeSelf)
+            {
+                return false;
+            }
+        }
+        return node != null;
+    }
+
+    /// <summary>The text of the prompt on top, or null when none is shown.</summary>
+    public string HintText
+    {
+        get { return Shown(Hint + "contect") ? Text(Hint + "contect") : null; }
+    }
+
+    /// <summary>Taps the button of the shown prompt that carries this caption.</summary>
+    public void Answer(string caption)
+    {
+        Transform buttons = Player.Find(Hint + "Buttons").transform;
+        for (int i = 0; i < buttons.childCount; i++)
+        {
+            Transform b = buttons.GetChild(i);
+            if (b.gameObject.activeSelf && b.GetChild(0).GetComponent<Text>().text == caption)
+            {
+                Click(PathOf(b));
+                Wait(0.5f);
+                return;
+            }
+        }
+        Assert.Fail("no button " + caption + " on the prompt " + HintText);
+    }
+
+    /// <summary>The console path of a node: names from the root, with #N among namesakes.</summary>
+    public static string PathOf(Transform t)
+    {
+        string seg = t.name;
+        Transform parent = t.parent;
+        if (parent != null)
+        {
+            int n = 0;
+            for (int i = 0; i < parent.childCount && parent.GetChild(i) != t; i++)
+            {
+                if (parent.GetChild(i).name == t.name)
+                {
+                    n++;
+                }
+            }
+            if (n > 0)
+            {
+                seg += "#" + (n + 1);
+            }
+            return PathOf(parent) + "/" + seg;
+        }
+        return seg;
+    }
+}
