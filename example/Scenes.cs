@@ -20,7 +20,12 @@ public static class Scenes
         GameObject center = new GameObject("GameCenter");
         center.SetActive(false);
         ((RectTransform)center.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-        center.AddComponent<GameCenter>();
+        GameCenter game = center.AddComponent<GameCenter>();
+        game.headIcon = new Sprite[3];
+        for (int i = 0; i < game.headIcon.Length; i++)
+        {
+            game.headIcon[i] = Resources.Load<Sprite>("Head/head_" + (i + 1));
+        }
         center.AddComponent<HttpManage>().ipAddress = HttpManage.AddressEnum.loopback;
         center.SetActive(true);
         Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/Guide")).transform.SetParent(center.transform, false);
