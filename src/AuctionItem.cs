@@ -96,6 +96,7 @@ public class AuctionItem : BaseGmManage
         labinfo.text = info;
         // Only some stored items can be used, so the caller decides whether the button shows.
         btnClick.gameObject.SetActive(isShowButton);
+        btnClick.interactable = true;
         btnClick.onClick_RemoveAllListener();
         btnClick.onClick_AddListener(action);
 

@@ -27,6 +27,50 @@ public class Run
         Player.Wait(4);
     }
 
+    /// <summary>A new game with no save, its goal tip closed: the guide points at the company.</summary>
+    public static Run NewGame()
+    {
+        Run run = new Run();
+        run.Click(Start + "btnStart");
+        run.Wait(0.5f);
+        run.Answer("确定");
+        return run;
+    }
+
+    /// <summary>A new game with the tutorial walked through, back on the company list; the clock runs.</summary>
+    public static Run Guided()
+    {
+        Run run = NewGame();
+        run.Click(Company);
+        run.Wait(0.5f);
+        run.Answer("确定");
+        run.Click(Page + "Buy/head/batchBuy");
+        run.Wait(0.5f);
+        run.Click(Info + "BuyRawPanel/Scroll View/Viewport/Content/BuyRawItem(Clone)/add1");
+        run.Click(Info + "BuyRawPanel/btnbuy");
+        run.Wait(0.5f);
+        run.Click(Info + "Bottom/Back");
+        return run;
+    }
+
+    public const string Company = "GameCenter/CommpanyList(Clone)/Scroll View/Viewport/Content/ComItem(Clone)/Button";
+    public const string Info = "GameCenter/IndustryInfo(Clone)#2/";
+    public const string Page = Info + "Scroll View/Viewport/Content/";
+
+    /// <summary>Lets game days pass, closing the notices that pop up on the way.</summary>
+    public void Days(int n)
+    {
+        System.DateTime end = Play.GameTime().AddDays(n);
+        while (Play.GameTime() < end)
+        {
+            Wait(1);
+            while (HintText != null && Player.Find(Hint + "Buttons/Button(Clone)").transform.GetChild(0).GetComponent<Text>().text == "了解")
+            {
+                Answer("了解");
+            }
+        }
+    }
+
     public PlayerInfo Play
     {
         get { return ObjectManage.GM.GetObject<PlayerInfo>(); }
@@ -76,6 +120,7 @@ public class Run
     /// <summary>Taps the button of the shown prompt that carries this caption.</summary>
     public void Answer(string caption)
     {
+        Wait(0.3f);
         Transform buttons = Player.Find(Hint + "Buttons").transform;
         for (int i = 0; i < buttons.childCount; i++)
         {
