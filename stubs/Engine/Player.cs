@@ -61,7 +61,6 @@ namespace EngineHost
             Scene.coroutines.Clear();
             Tweener.running.Clear();
             Resources.cache.Clear();
-            AssetBundle.loaded.Clear();
             Input.pending.Clear();
             Input.down.Clear();
             pendingScene = null;

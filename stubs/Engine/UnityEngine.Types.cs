@@ -347,7 +347,6 @@ namespace UnityEngine
 
     public sealed class AssetBundle : Object
     {
-        internal static readonly Dictionary<string, AssetBundle> loaded = new Dictionary<string, AssetBundle>();
         private readonly string folder;
 
         private AssetBundle(string folder)
@@ -358,17 +357,12 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!loaded.TryGetValue(path, out AssetBundle bundle))
+            if (!Directory.Exists(path))
             {
-                if (!Directory.Exists(path))
-                {
-                    Console.Error.WriteLine("AssetBundle.LoadFromFile: no folder " + path);
-                    return null;
-                }
-                bundle = new AssetBundle(path);
-                loaded[path] = bundle;
+                Console.Error.WriteLine("AssetBundle.LoadFromFile: no folder " + path);
+                return null;
             }
-            return bundle;
+            return new AssetBundle(path);
         }
 
         public T LoadAsset<T>(string name) where T : Object
