@@ -76,6 +76,7 @@ public class CreateComPanel : PopupUIbase
             }
             Company industry = new Company(player, Nowselect);
             player.myPLine.AddIndustry(industry);
+            player.fixedMoney = 0;
             GameCenter.Single.commpanyList.RefreshList();
             HideView();
         });

@@ -114,7 +114,7 @@ public class HorseRaceManage
         // Clearing rights first lets JusdgeIsSame reject duplicates only within this round.
         rights.Clear();
         raceData.Horses.Clear();
-        raceData.MaxNum = 0;
+        raceData.MaxNum = 50;
 
         raceData.NowSkip = 0;
         raceData.Time = ToolExent.toSaveTime(player.GameTime());

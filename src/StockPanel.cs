@@ -67,7 +67,7 @@ public class StockPanel : BaseGmManage {
         }
         List<StockInfo> data = play.stock.GetAllStock();
         float ratio = play.stock.GetTodayAverage();
-        labratio.text = ratio.ToString("F2") + "%";
+        labratio.text = (ratio * 100).ToString("F2") + "%";
         labindexNum.text = play.stock.GetIndexNum().ToString("F2");
         // Index colour and arrow follow the same sign rule as list rows: red rising, green
         // falling, neither arrow at zero.
