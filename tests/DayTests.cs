@@ -218,7 +218,16 @@ public class DayTests
         play.collect.AddItem(like, 2);
         int days = MyConvert.StringToInt(new XmlData("DefaultValue")["manager_days"]["value"]);
 
-        run.Days(days);
+        run.Days(31);
+        Assert.Equal(4, managers.managers.Count);
+        Assert.Equal(2, play.GetCollectNum(like));
+
+        // LastTime moved back: the next day end is manager_days after it, the one after that past it
+        foreach (ManagerData m in managers.managers)
+        {
+            m.LastTime = ToolExent.toSaveTime(play.GameTime().AddDays(1 - days));
+        }
+        run.Days(1);
         Assert.Equal(4, managers.managers.Count);
         Assert.Equal(2, play.GetCollectNum(like));
 
