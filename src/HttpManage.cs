@@ -20,11 +20,12 @@ public class HttpManage : BaseGmManage
 
     public enum AddressEnum
     {
-        [Description("http://127.0.0.1")] loopback = 3,
         [Description("http://192.168.100.151")]
         local = 1,
         [Description("http://203.0.113.10")]
-        OutSever = 2
+        OutSever = 2,
+        [Description("http://127.0.0.1")]
+        loopback = 3
     }
 
     public void Awake()

@@ -14,7 +14,7 @@ public static class RandomTool
     }
 
     /// <summary>
-    /// From min to max, both included.
+    /// From min up to but not including max.
     /// </summary>
     public static float GetRandom(float min, float max)
     {

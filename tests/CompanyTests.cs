@@ -271,7 +271,7 @@ public class CompanyTests
     }
 
     [Fact]
-    public void ManagerPopupOpensWithUnlockFiveAndTheTalentMarketAndBackAreReached()
+    public void ManagerIsAppointedAndRemovedWithUnlockFiveAndTheTalentMarketAndBackAreReached()
     {
         Run run = Page();
         Refused(run, Run.Page + "manager/Button", "人才市场--将于2018年1月12日开放");
@@ -281,14 +281,18 @@ public class CompanyTests
         Assert.False(Run.Shown(Run.Info + "Bottom"));
 
         run.Days(11);
+        SaveDataPacket.ManagerData hire = run.Play.managers.RandManager(); // arranged: one manager hired
+        run.Play.collect.AddItem(hire.Likeid, 1);
+        run.Play.managers.OfficeManager(hire);
         run.Click(Run.Company);
         run.Wait(0.3f);
-        Open(run, Run.Page + "manager/Button");
-        Assert.True(Run.Shown(Run.Info + "SetManagersPanel/Text"));
-        Assert.False(Run.Shown(Run.Info + "SetManagersPanel/Scroll View/Viewport/Content/SetManagersItem(Clone)"));
-        run.Click(Run.PathOf(GameCenter.Single.industryInfo.transform.Find("SetManagersPanel").GetComponent<SetManagersPanel>().mask.transform));
-        run.Wait(0.3f);
-        Assert.False(Run.Shown(Run.Info + "SetManagersPanel"));
+        run.Appoint("SetManagersItem(Clone)");
+        Assert.Equal(hire.Id, Com(run).manager.Id);
+        Assert.StartsWith(run.Play.managers.ManagerConfig[hire.Id]["name"] + " ", run.Text(Run.Page + "manager/num"));
+        run.Appoint("SetManagersItem(Clone)#2");
+        Assert.Equal("", Com(run).manager.Id);
+        Assert.Equal("", hire.Com);
+
         run.Click(Run.Page + "manager/btnTalent");
         Assert.True(Run.Shown("GameCenter/InvestPanel(Clone)/ManagerPanel"));
         Assert.False(Run.Shown(Run.Info + "Bottom"));

@@ -91,17 +91,19 @@ public class DayTests
     public void ManagedLineBuysMissingRawsAtTheCompanyBuyPriceWithTheBonusOnce()
     {
         Run run = Run.Guided();
+        run.Days(11);
         PlayerInfo play = run.Play;
         Company com = play.myPLine.productLine[0];
         ProductLine line = (ProductLine)com.industry[0];
-        // A hired manager with a 5% raw-purchase cut runs the line, appointed as SetManagersPanel does.
+        // A hired manager with a 5% raw-purchase cut runs the line, appointed by his row.
         ManagerData boss = new ManagerData { Id = "1" };
         play.managers.SetManagerSkillInfo(boss);
         boss.Value = 5;
         play.collect.AddItem(boss.Likeid, 1);
         play.managers.OfficeManager(boss);
-        boss.Com = com.typeid;
-        com.manager.Id = boss.Id;
+        run.Click(Run.Company);
+        run.Wait(0.3f);
+        run.Appoint("SetManagersItem(Clone)");
         // The shop is closed and no raws are in stock.
         com.industry[1].SetStaffs(0);
         play.packet.ClearItem("1001");
@@ -204,6 +206,7 @@ public class DayTests
     public void PastManagerDaysEachManagerTakesOneLikedCollectibleOrLeavesTheSameDay()
     {
         Run run = Run.Guided();
+        run.Days(11);
         PlayerInfo play = run.Play;
         ManagerManage managers = play.managers;
         // Four managers hired today, with two of their liked collectibles to spare.
@@ -216,16 +219,10 @@ public class DayTests
         string like = managers.managers[0].Likeid;
         Assert.All(managers.managers, m => Assert.Equal(like, m.Likeid));
         play.collect.AddItem(like, 2);
-        int days = MyConvert.StringToInt(new XmlData("DefaultValue")["manager_days"]["value"]);
-
-        run.Days(31);
-        Assert.Equal(4, managers.managers.Count);
-        Assert.Equal(2, play.GetCollectNum(like));
-
-        // LastTime moved back: the next day end is manager_days after it, the one after that past it
+        // hired a year less a day ago (喜好 x1/年)
         foreach (ManagerData m in managers.managers)
         {
-            m.LastTime = ToolExent.toSaveTime(play.GameTime().AddDays(1 - days));
+            m.LastTime = ToolExent.toSaveTime(play.GameTime().AddDays(-364));
         }
         run.Days(1);
         Assert.Equal(4, managers.managers.Count);

@@ -105,7 +105,6 @@ public class HospitalTests
         run.Click(Run.Home + "Buttons/btnStock");
         Assert.Equal("升级", run.Text(care + "/Button/Text"));
         Assert.Equal(1, run.Play.hospital.hosDown);
-        // the costs shown at the next level are what is charged: 101 doubled, 104 at a ratio of 2
         Assert.Equal("花费:2万", run.Text(care + "/name/money"));
         Assert.Equal("花费:2万", run.Text(revive + "/name/money"));
         run.Play.GetMoney(20000);

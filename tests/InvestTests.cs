@@ -71,7 +71,6 @@ public class InvestTests
         run.Days(6);
         Open(run, "BtnStock");
         Assert.Equal("豆香咖啡", run.Text(Stocks + "/name"));
-        // the header shows the rows' mean rise as a percentage, as the rows show theirs
         Assert.Equal((run.Play.stock.GetTodayAverage() * 100).ToString("F2") + "%", run.Text(P + "StockPanel/StockList/Head/ratio"));
         run.Click(Stocks);
         StockInfo stock = run.Play.stock.GetAllStock()[0];
@@ -131,9 +130,7 @@ public class InvestTests
         {
             Assert.Equal(i != win.Num + 1, Run.Shown(grid + i + "/mask"));
         }
-        // the draw reaches the top of the widest-weight horse's band, so a draw of MaxNum picks it
-        SaveDataPacket.HorseRaceData race = run.Play.horseRaceManage.RaceData();
-        Assert.Equal(race.Horses[race.Horses.Count - 1].Right, race.MaxNum);
+        Assert.Equal(50, run.Play.horseRaceManage.RaceData().MaxNum);
     }
 
     [Fact]

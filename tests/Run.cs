@@ -2,6 +2,7 @@
 // folder, and drives it through the console's own calls.
 using System;
 using System.IO;
+using System.Reflection;
 using EngineHost;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,9 +10,25 @@ using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Run.Cleanup]
 
 public class Run
 {
+    /// <summary>Removes the run folders when a test ends.</summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public class Cleanup : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest)
+        {
+            if (Directory.Exists(Root))
+            {
+                Directory.Delete(Root, true);
+            }
+        }
+    }
+
+    private static readonly string Root = Path.Combine(Path.GetTempPath(), "gametests", Environment.ProcessId.ToString());
+
     public const string Start = "GameCenter/StartScene(Clone)/";
     public const string Home = "GameCenter/HomeFrame(Clone)/";
     public const string Hint = "GameCenter/HintPanel(Clone)/BG/";
@@ -19,7 +36,7 @@ public class Run
 
     public Run(string dir = null)
     {
-        Dir = dir ?? Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+        Dir = dir ?? Path.Combine(Root, Guid.NewGuid().ToString("N"));
         Player.Reset(Dir);
         MudTool.Unit.loginData = null;
         Scenes.Register();
@@ -56,6 +73,15 @@ public class Run
     public const string Company = "GameCenter/CommpanyList(Clone)/Scroll View/Viewport/Content/ComItem(Clone)/Button";
     public const string Info = "GameCenter/IndustryInfo(Clone)#2/";
     public const string Page = Info + "Scroll View/Viewport/Content/";
+
+    /// <summary>On the company page, taps 任命经理, then the popup's row.</summary>
+    public void Appoint(string row)
+    {
+        Click(Page + "manager/Button");
+        Wait(0.3f);
+        Click(Info + "SetManagersPanel/Scroll View/Viewport/Content/" + row);
+        Wait(0.3f);
+    }
 
     /// <summary>Lets game days pass, closing the notices that pop up on the way.</summary>
     public void Days(int n)

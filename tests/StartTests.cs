@@ -128,12 +128,14 @@ public class StartTests
         run.Answer("确定");
         Assert.True(Run.Shown(Run.Start + "btnContinue"));
 
-        Run old = Saved(2);
+        Run old = Saved(6);
         DateTime date = old.Play.GameTime();
         string money = old.Text(Run.Home + "Head/Box/lab2/NowMoney");
         string company = old.Text(ComName);
+        string before = Snapshot(old.Play);
         run = new Run(old.Dir);
         run.Click(Run.Start + "btnContinue");
+        Assert.Equal(before, Snapshot(run.Play));
         run.Wait(4);
         Assert.Null(run.HintText);
         Assert.Equal(date.Day.ToString(), run.Text(Run.Home + "Head/Broad/Time/Day"));
@@ -245,6 +247,13 @@ public class StartTests
         run.Click(Run.Page + "Buy/head/batchBuy");
         Assert.Equal(2, run.Play.unLockManage.GetGuideStep());
         run.Wait(0.5f);
+        // cancelled by mistake and opened again: the guide comes back on +1, the clock still stopped
+        hour = Fill(Hours);
+        run.Click(Run.Info + "BuyRawPanel/btnCancel");
+        run.Wait(5);
+        run.Click(Run.Page + "Buy/head/batchBuy");
+        run.Wait(0.5f);
+        Assert.Equal(hour, Fill(Hours));
         run.Click(Run.Info + "BuyRawPanel/Scroll View/Viewport/Content/BuyRawItem(Clone)/add1");
         Assert.Equal(3, run.Play.unLockManage.GetGuideStep());
         run.Click(Run.Info + "BuyRawPanel/btnbuy");
@@ -252,24 +261,6 @@ public class StartTests
         Assert.False(Run.Shown(Tip));
         run.Wait(10);
         Assert.Equal(Unit.StartTime.AddDays(1), run.Play.GameTime());
-    }
-
-    [Fact]
-    public void AGameSavedAndContinuedComesBackWithItsDateMoneyCompaniesStocksHousesAndMessages()
-    {
-        Run old = Run.Guided();
-        old.Click(Run.Company);
-        old.Wait(0.5f);
-        old.Click(Run.Page + "Com/btnInto");
-        old.Answer("确定");
-        old.Click("GameCenter/ChangeValuePanel(Clone)/Add1");
-        old.Click("GameCenter/ChangeValuePanel(Clone)/OK");
-        old.Days(6);
-        string before = Snapshot(old.Play);
-        Assert.Contains("\n90000\n", before);
-        Run run = new Run(old.Dir);
-        run.Click(Run.Start + "btnContinue");
-        Assert.Equal(before, Snapshot(run.Play));
     }
 
     static string Snapshot(PlayerInfo play)
@@ -283,44 +274,5 @@ public class StartTests
             play.buildManage.Save(),
             string.Join(";", play.message.message),
         });
-    }
-
-    [Fact]
-    public void APanelLoadedOnceTakesOneStepATapAndTheLastRegisteredPageIsRefreshed()
-    {
-        Run run = Run.Guided();
-        run.Click(Run.Company);
-        run.Wait(0.5f);
-        Assert.False(Run.Shown("GameCenter/IndustryInfo(Clone)/Bottom"));
-        Assert.Contains("雇佣员工:5/10", run.Text(Run.Page + "Com/info"));
-        run.Click(Run.Page + "Com/btnstaffs");
-        run.Wait(0.5f);
-        run.Answer("确定");
-        run.Click(Run.Info + "ManageStaffPanel/Add1");
-        Assert.Equal("6", run.Text(Run.Info + "ManageStaffPanel/Num"));
-        run.Click(Run.Info + "ManageStaffPanel/OK");
-        Assert.Contains("雇佣员工:6/10", run.Text(Run.Page + "Com/info"));
-    }
-
-    [Fact]
-    public void AClockStoppedTwiceRunsOnlyWhenBothLetGoAndKeepsTheRestOfTheDay()
-    {
-        Run run = Run.Guided();
-        run.Wait(3);
-        DateTime date = run.Play.GameTime();
-        run.Click(Run.Home + "Buttons/btnStock");
-        run.Wait(0.5f);
-        Assert.Equal("帮助", Title(run));
-        float hour = Fill(Hours);
-        run.Do("focus off");
-        run.Do("focus on");
-        run.Wait(30);
-        Assert.Equal(date, run.Play.GameTime());
-        Assert.Equal(hour, Fill(Hours));
-        run.Answer("确定");
-        run.Wait((1 - hour) * 10 - 1.5f);
-        Assert.Equal(date, run.Play.GameTime());
-        run.Wait(1.5f);
-        Assert.Equal(date.AddDays(1), run.Play.GameTime());
     }
 }

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -205,32 +204,10 @@ namespace EngineHost
                 }
                 string key = text.Substring(i, eq - i);
                 i = eq + 1;
-                StringBuilder value = new StringBuilder();
-                if (i < text.Length && text[i] == '"')
-                {
-                    i++;
-                    while (i < text.Length && text[i] != '"')
-                    {
-                        if (text[i] == '\\' && i + 1 < text.Length && text[i + 1] == '"')
-                        {
-                            i++;
-                        }
-                        value.Append(text[i++]);
-                    }
-                    if (i >= text.Length)
-                    {
-                        throw Error(file, line, "unclosed quote in " + key);
-                    }
-                    i++;
-                }
-                else
-                {
-                    while (i < text.Length && text[i] != ' ')
-                    {
-                        value.Append(text[i++]);
-                    }
-                }
-                result.Add(new KeyValuePair<string, string>(key, value.ToString().Replace("\\n", "\n")));
+                int end = text.IndexOf(' ', i);
+                end = end < 0 ? text.Length : end;
+                result.Add(new KeyValuePair<string, string>(key, text.Substring(i, end - i)));
+                i = end;
             }
         }
 
@@ -291,10 +268,6 @@ namespace EngineHost
                 {
                     return Convert.ChangeType(value, type, inv);
                 }
-                if (type == typeof(Sprite) && value == "blank")
-                {
-                    return new Sprite("blank");
-                }
                 if (type == typeof(Sprite[]))
                 {
                     Sprite[] sprites = new Sprite[int.Parse(value, inv)];
@@ -303,14 +276,6 @@ namespace EngineHost
                         sprites[i] = new Sprite(key + i);
                     }
                     return sprites;
-                }
-                if (type == typeof(Vector2))
-                {
-                    string[] xy = value.Split(',');
-                    if (xy.Length == 2)
-                    {
-                        return new Vector2(float.Parse(xy[0], inv), float.Parse(xy[1], inv));
-                    }
                 }
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
@@ -322,11 +287,7 @@ namespace EngineHost
 
         private static object Resolve(string file, Reference r)
         {
-            Transform t = r.node;
-            foreach (string part in r.path.Split('/', StringSplitOptions.RemoveEmptyEntries))
-            {
-                t = part == "." ? t : part == ".." ? t?.parent : t?.Find(part);
-            }
+            Transform t = r.node.Find(r.path);
             Type type = MemberType(r.member);
             if (t == null)
             {

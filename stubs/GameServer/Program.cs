@@ -6,16 +6,10 @@ namespace GameServer
 {
     public static class Program
     {
-        public static int Main(string[] args)
+        public static int Main()
         {
-            int port = 8989;
-            if (args.Length > 0 && (!int.TryParse(args[0], out port) || port < 1 || port > 65535))
-            {
-                Console.Error.WriteLine("usage: GameServer [port]");
-                return 2;
-            }
             Server server = new Server();
-            server.Start(port);
+            server.Start(8989);
             Console.WriteLine("GameServer listening on " + server.Url);
 
             ManualResetEventSlim done = new ManualResetEventSlim();

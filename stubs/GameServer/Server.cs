@@ -11,8 +11,6 @@ namespace GameServer
 {
     public class Server
     {
-        private const string DataPath = "/gm_server/dataserver";
-
         private HttpListener listener;
         private long lastAccount;
 
@@ -64,28 +62,12 @@ namespace GameServer
 
         private void Handle(HttpListenerContext ctx)
         {
-            int status = 200;
-            Dictionary<string, object> reply;
-            string raw = ctx.Request.RawUrl ?? string.Empty;
-            string target = Uri.UnescapeDataString(raw);
-            if (ctx.Request.HttpMethod != "GET")
-            {
-                status = 405;
-                reply = Error("only GET is answered");
-            }
-            else if (target != DataPath && !target.StartsWith(DataPath + " "))
-            {
-                status = 404;
-                reply = Error("unknown path");
-            }
-            else
-            {
-                reply = Answer(target.Substring(DataPath.Length).Trim());
-            }
+            // GET /gm_server/dataserver <json>: the JSON follows the first space.
+            string target = Uri.UnescapeDataString(ctx.Request.RawUrl ?? string.Empty);
+            Dictionary<string, object> reply = Answer(target.Substring(target.IndexOf(' ') + 1));
             byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
             try
             {
-                ctx.Response.StatusCode = status;
                 ctx.Response.ContentType = "application/json; charset=utf-8";
                 ctx.Response.ContentLength64 = body.Length;
                 ctx.Response.OutputStream.Write(body, 0, body.Length);
@@ -122,21 +104,13 @@ namespace GameServer
                 return Error("request is not JSON");
             }
 
+            // params are '$'-separated, the id being answered for last: channel$id$chargeId
+            string[] parts = param.Split('$');
             switch (method)
             {
                 case "CreateAccount":
-                    // channel$deviceId
-                    if (Parts(param, 2, 2) == null)
-                    {
-                        return Error("CreateAccount params: channel$deviceId");
-                    }
                     return Result(Interlocked.Increment(ref lastAccount).ToString());
                 case "Login":
-                    // channel$id
-                    if (Parts(param, 2) == null)
-                    {
-                        return Error("Login params: channel$id");
-                    }
                     return Result(new Dictionary<string, object>
                     {
                         { "month_card", "" },
@@ -144,35 +118,18 @@ namespace GameServer
                     });
                 case "ChargeRequest":
                 case "ChargeVerify":
-                    // channel$id$chargeId
-                    string[] charge = Parts(param, 3);
-                    if (charge == null)
-                    {
-                        return Error(method + " params: channel$id$chargeId");
-                    }
                     return Result(new Dictionary<string, object>
                     {
                         { "paid", false },
-                        { "charge_id", charge[2] }
+                        { "charge_id", parts[parts.Length - 1] }
                     });
                 case "getCardReward":
-                    // channel$id$cardId
-                    string[] card = Parts(param, 3);
-                    if (card == null)
-                    {
-                        return Error("getCardReward params: channel$id$cardId");
-                    }
                     return Result(new Dictionary<string, object>
                     {
                         { "claimed", false },
-                        { "card_id", card[2] }
+                        { "card_id", parts[parts.Length - 1] }
                     });
                 case "ChargeGetReward":
-                    // channel$id$chargeId$amount
-                    if (Parts(param, 4) == null)
-                    {
-                        return Error("ChargeGetReward params: channel$id$chargeId$amount");
-                    }
                     return Result(new Dictionary<string, object>
                     {
                         { "acknowledged", true }
@@ -180,13 +137,6 @@ namespace GameServer
                 default:
                     return Error("unknown method");
             }
-        }
-
-        // Splits params on '$' into exactly count parts (into at most max when given), or null.
-        private static string[] Parts(string param, int count, int max = int.MaxValue)
-        {
-            string[] parts = param.Split('$', max);
-            return parts.Length == count ? parts : null;
         }
 
         private static Dictionary<string, object> Result(object result)
