@@ -185,30 +185,16 @@ namespace EngineHost
         private static List<KeyValuePair<string, string>> ParseFields(string file, int line, string text)
         {
             List<KeyValuePair<string, string>> result = new List<KeyValuePair<string, string>>();
-            int i = 0;
-            while (true)
+            foreach (string field in text.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
-                while (i < text.Length && text[i] == ' ')
+                int eq = field.IndexOf('=');
+                if (eq <= 0)
                 {
-                    i++;
+                    throw Error(file, line, "expected field=value at '" + field + "'");
                 }
-                if (i >= text.Length)
-                {
-                    return result;
-                }
-                int eq = text.IndexOf('=', i);
-                int space = text.IndexOf(' ', i);
-                if (eq < 0 || (space >= 0 && space < eq) || eq == i)
-                {
-                    throw Error(file, line, "expected field=value at '" + text.Substring(i) + "'");
-                }
-                string key = text.Substring(i, eq - i);
-                i = eq + 1;
-                int end = text.IndexOf(' ', i);
-                end = end < 0 ? text.Length : end;
-                result.Add(new KeyValuePair<string, string>(key, text.Substring(i, end - i)));
-                i = end;
+                result.Add(new KeyValuePair<string, string>(field.Substring(0, eq), field.Substring(eq + 1)));
             }
+            return result;
         }
 
         private static MemberInfo FindMember(Type type, string name)
