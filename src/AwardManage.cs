@@ -38,7 +38,7 @@ public class AwardManage
     /// </summary>
     public bool JudgeIsCD(AdAwardType id)
     {
-        if (data.Data == null)
+        if (data.Data.Count == 0)
         {
             for (int i = 0; i < awardNum; i++)
             {

@@ -46,7 +46,7 @@ public class BuyRawItem : BaseGmManage
         {
             SetNum(numofOne);
             if (ChangeNum != null) return;
-            if (play.unLockManage.GetGuideStep() < 4)
+            if (play.unLockManage.GetGuideStep() < 4 && OnGuide != null)
             {
                 GameCenter.Single.PlayGame();
                 OnGuide.Invoke();

@@ -183,7 +183,7 @@ public class ChangeValuePanel : PopupUIbase
                 ObjectManage.GM.GetObject<HintPanel>().ShowHint("提示", "个人资金不足，无法转入", new string[] { "前往获取", "确定" }, new UnityAction[] { () => { GameCenter.Single.ShowBarPanel(); ObjectManage.GM.GetObject<HintPanel>().HideView(); }, () => { ObjectManage.GM.GetObject<HintPanel>().HideView(); }});
                 return;
             }
-            com.GetMoney(total * (100 - com.intoFee) * 0.01f);
+            com.GetMoney(total * (100 - com.intoFee) * 0.01d);
             player.UseMoney(total);
             HideView();
         };
@@ -253,7 +253,7 @@ public class ChangeValuePanel : PopupUIbase
                 return;
             }
             com.UseMoney(total );
-            player.GetMoney(total * (100 - com.outFee) * 0.01f);
+            player.GetMoney(total * (100 - com.outFee) * 0.01d);
             HideView();
         };
 

@@ -519,8 +519,8 @@ public class ProductLine : Industry
             debug += "--" + needitem[i].Id + ":" + needitem[i].Use+"个";
         }
         var cost = make * makeCost*player.GetMakeCostAddition(productId, data.Typeid);
-        getNum = 0;
         num = num + lastNum - getNum - make;
+        getNum = 0;
         return make;
     }
     public void ProductNum(int gnum,bool isNeedRaw=false)
@@ -683,8 +683,8 @@ public class Market : Industry
         
     }
     /// <summary>
-    /// Sells the days since StartTime × the speed, without staff count. Revenue is computed but not
-    /// credited; StartTime moves on one day.
+    /// Sells the days since StartTime × the speed, without staff count, and credits the revenue to
+    /// the company; StartTime moves on one day.
     /// </summary>
     public void GetTodayNum()
     {
@@ -701,6 +701,7 @@ public class Market : Industry
         Debug.Log("出售:speed:" + sellSpeed + ":" + num);
         player.packet.UseItem(productId, num);
         var money = itemmoney * num;
+        com.GetMoney(money);
    
         data.StartTime.Day++;
     }

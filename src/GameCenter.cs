@@ -97,6 +97,10 @@ public class GameCenter : BaseGmManage
             {
                 PlayGame();
             }
+            else if (gameTick != null)
+            {
+                stopNum--;
+            }
         }
         else
         {

@@ -314,9 +314,9 @@ public class HomeFrame : BaseGmManage
     IEnumerator ChangFlowMoney()
     {
         isFlowPlay = true;
-        // Loops while the gap is larger than one step, then snaps to the exact target. An
-        // overshoot of less than a step never shows.
-        while (Mathf.Abs(lastFloawMoney - (float)flowMoney) > Mathf.Abs(flowOffest))
+        // Loops while the gap is larger than one step and a step still moves the float, then snaps
+        // to the exact target. An overshoot of less than a step never shows.
+        while (Mathf.Abs(lastFloawMoney - (float)flowMoney) > Mathf.Abs(flowOffest) && lastFloawMoney + flowOffest != lastFloawMoney)
         {
             lastFloawMoney += flowOffest;
             labFlowMoney.text = lastFloawMoney.ToUnitString("F2");
@@ -331,7 +331,7 @@ public class HomeFrame : BaseGmManage
     IEnumerator ChangFixedMoney()
     {
         isFixedPlay = true;
-        while (Mathf.Abs(lastFixedMoney - (float)fixedMoney) > Mathf.Abs(fixedOffest))
+        while (Mathf.Abs(lastFixedMoney - (float)fixedMoney) > Mathf.Abs(fixedOffest) && lastFixedMoney + fixedOffest != lastFixedMoney)
         {
             lastFixedMoney += fixedOffest;
             labFiexdMoney.text = lastFixedMoney.ToUnitString("F2");

@@ -311,10 +311,11 @@ public class ManageStaffPanel : PopupUIbase
         ShowView();
     }
     /// <summary>
-    /// Drops the hold-loop handle so a press after reopening can start a new loop.
+    /// Clears a hold loop still running, so a press after reopening can start a new loop.
     /// </summary>
     void OnDisable()
     {
+        TickManage.DeaultTick.ClearInvoke(ChangeNum);
         ChangeNum = null;
     }
 }

@@ -152,7 +152,7 @@ public class ManagerManage
     public void InitTalentMarket()
     {
         talentMarket.Clear();
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < 3 && managers.Count + talentMarket.Count < ManagerConfig.data.Count; i++)
         {
             // RandManager checks the current talent list, so the three candidates added here are
             // distinct from each other and from hired managers.
@@ -182,8 +182,8 @@ public class ManagerManage
         //从id随机 
         int id=0;
         bool isManager = false;
-        // Redraws until the config id is neither hired nor already listed. This never ends once
-        // every configured manager is taken.
+        // Redraws until the config id is neither hired nor already listed; InitTalentMarket asks
+        // only while one is free.
         while (true)
         {
             id = RandomTool.GetRandom(0, ManagerConfig.data.Count);

@@ -304,6 +304,7 @@ public class PopupUIbase : BaseGmManage {
         maskClickAction += temp;
     }
     public virtual void OnDestroy() {
-        GameObject.Destroy(mask);
+        if (mask != null)
+            GameObject.Destroy(mask.gameObject);
     }
 }

@@ -30,6 +30,7 @@ public class SATManage {
         for (int i = 0; i < data.Data.Count; i++) {
             SATDByID.Add(data.Data[i].Id, data.Data[i]);
         }
+        InitByConfig();
         // Older saves may lack Update, so only the presence of Data is assumed.
         if (data.Update != null) {
             for (int i = 0; i < data.Update.Count; i++) {

@@ -114,7 +114,8 @@ public class ScienceAndTechnologyPanel : BaseGmManage
             itemTransform.gameObject.SetActive(true);
             // A fresh local per pass, so each handler captures its own row index.
             int index = i;
-            // Reused buttons keep their old listeners and get another one on every show.
+            // Reused buttons drop their old listener before this show's one is added.
+            itemTransform.GetComponent<ButtonExtend>().onClick_RemoveAllListener();
             itemTransform.GetComponent<ButtonExtend>().onClick_AddListener(() =>
             {
                 selectKindid = all[index]["id"];

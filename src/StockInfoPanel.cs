@@ -72,9 +72,9 @@ public class StockInfoPanel : BaseGmManage {
         labInfo.text = string.Empty;
         for (int i = 0; i < techInfo.needpct.Length; i++) {
             string colorValue = string.Empty;
-            // A tier is drawn fully opaque only when the ratio is strictly above its threshold;
-            // reaching it exactly still shows it faded.
-            if (ratio > techInfo.needpct[i]) {
+            // A tier is drawn fully opaque only when the untruncated ratio is strictly above its
+            // threshold, as the bonus counts it; reaching it exactly still shows it faded.
+            if (stockinfo.GetHaveRotio() * 100 > techInfo.needpct[i]) {
                 colorValue = "<color=#3F3333FF>";
             } else {
                 colorValue = "<color=#3F333390>";

@@ -27,6 +27,10 @@ public class BarTests
         Assert.Equal("观看广告可以获得少量资金\n金额：800", run.Text(Money + "/Accuracy"));
         run.Click(Money + "/Button");
         Assert.Equal(money + 1200, run.Play.GetAllUseMoney());
+
+        run = Run.Continued(d => d.AwardData.Data.Clear()); // a save without the reward list
+        run.Click(Run.Home + "Head/Box");
+        Assert.Equal("观看", run.Text(Money + "/Button/Text"));
     }
 
     [Fact]

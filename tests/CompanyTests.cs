@@ -1,3 +1,4 @@
+using EngineHost;
 using Xunit;
 
 public class CompanyTests
@@ -135,6 +136,12 @@ public class CompanyTests
         run.Days(1);
         double before = Com(run).money;
         Open(run, Run.Page + "Com/btnstaffs");
+        Player.Find(Staff + "Add1").GetComponent<ButtonExtend>().OnPointDown.Invoke(); // +1 held down
+        run.Click(Staff + "Cancel");
+        run.Wait(2);
+        Open(run, Run.Page + "Com/btnstaffs");
+        run.Wait(1);
+        Assert.Equal("5", run.Text(Staff + "Num"));
         run.Click(Staff + "Add1");
         run.Click(Staff + "Add1");
         Assert.Equal("中介费用:200", run.Text(Staff + "Total"));

@@ -58,6 +58,17 @@ public class HomeTests
         Assert.Equal("8.00万", run.Text(Run.Home + "Head/Box/lab2/NowMoney"));
         Assert.Equal(run.Play.myPLine.productLine[0].money.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
         Assert.True(run.Play.myPLine.productLine[0].money > 30000);
+
+        // tens of millions, then a change below a hundredth of it: both labels still reach it
+        run.Do("focus off");
+        run.Play.myPLine.productLine[0].GetMoney(5e7);
+        run.Play.GetMoney(5e7);
+        run.Wait(5);
+        run.Play.myPLine.productLine[0].GetMoney(150);
+        run.Play.GetMoney(150);
+        run.Wait(1);
+        Assert.Equal(run.Play.flowMoney.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab2/NowMoney"));
+        Assert.Equal(run.Play.fixedMoney.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
     }
 
     [Fact]

@@ -281,6 +281,21 @@ public class InvestTests
         run.Answer("确定");
         Assert.Equal(money - 1000, run.Play.GetAllUseMoney());
         Assert.True(Run.Shown(Nth(Talents, 3)));
+        // all but two of the eighteen hired: the next market lists the two left
+        run.Play.collect.AddItem("101", 15);
+        while (run.Play.managers.managers.Count < 16)
+        {
+            if (!Run.Shown(Talents))
+            {
+                run.Click(P + "ManagerPanel/refresh");
+                run.Answer("确定");
+            }
+            run.Click(Talents + "/Button");
+        }
+        run.Click(P + "ManagerPanel/refresh");
+        run.Answer("确定");
+        Assert.True(Run.Shown(Nth(Talents, 2)));
+        Assert.False(Run.Shown(Nth(Talents, 3)));
         // money spent elsewhere
         run.Play.UseMoney(run.Play.GetAllUseMoney() - 999);
         run.Click(P + "ManagerPanel/refresh");

@@ -36,6 +36,12 @@ public class ResearchTests
         Assert.Equal("烘焙工艺  1/5", run.Text(speed + "/Name"));
         Assert.Equal("升级", run.Text(speed + "/Button/Text"));
         Assert.Equal("提升咖啡公司生产速度 10.0%", run.Text(speed + "/info"));
+
+        run = Run.Continued(d => d.Satdata.Data.RemoveAt(0)); // a save without the first research
+        run.Click(Run.Home + "Buttons/btnDevelopment");
+        run.Answer("确定");
+        run.Click(Panel + "KindListView/Viewport/Content/Item(Clone)");
+        Assert.Equal("烘焙工艺  0/5", run.Text(Row("烘焙工艺") + "/Name"));
     }
 
     private static string Row(string name)

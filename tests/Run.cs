@@ -70,6 +70,21 @@ public class Run
         return run;
     }
 
+    /// <summary>A guided game saved after a day, the save changed as given, then continued.</summary>
+    public static Run Continued(Action<SaveDataPacket.PlayerData> change)
+    {
+        Run old = Guided();
+        old.Days(1);
+        string file = Path.Combine(old.Dir, "SaveFile.sav");
+        SaveDataPacket.PlayerData data = MudTool.ProtobufSerializer.DeSerialize(SaveDataPacket.PlayerData.Parser, File.ReadAllText(file).Trim());
+        change(data);
+        File.WriteAllText(file, MudTool.ProtobufSerializer.Serialize(data));
+        Run run = new Run(old.Dir);
+        run.Click(Start + "btnContinue");
+        run.Wait(0.5f);
+        return run;
+    }
+
     public const string Company = "GameCenter/CommpanyList(Clone)/Scroll View/Viewport/Content/ComItem(Clone)/Button";
     public const string Info = "GameCenter/IndustryInfo(Clone)#2/";
     public const string Page = Info + "Scroll View/Viewport/Content/";

@@ -199,6 +199,15 @@ public class StartTests
         run.Do("focus on");
         run.Wait(10);
         Assert.Equal(date.AddDays(1), run.Play.GameTime());
+        // at 1 HP the clock stays stopped; once he is better, the next focus resumes it
+        run.Play.hospital.hosHp = 1;
+        run.Do("focus off");
+        run.Do("focus on");
+        run.Play.hospital.hosHp = 1000;
+        run.Do("focus off");
+        run.Do("focus on");
+        run.Wait(10);
+        Assert.Equal(date.AddDays(2), run.Play.GameTime());
     }
 
     [Fact]
@@ -250,9 +259,13 @@ public class StartTests
         // cancelled by mistake and opened again: the guide comes back on +1, the clock still stopped
         hour = Fill(Hours);
         run.Click(Run.Info + "BuyRawPanel/btnCancel");
+        run.Play.SatManage.products["1"].Add("2002"); // arranged: 拿铁 unlocked, a second raw to buy
         run.Wait(5);
         run.Click(Run.Page + "Buy/head/batchBuy");
         run.Wait(0.5f);
+        run.Click(Run.Info + "BuyRawPanel/Scroll View/Viewport/Content/BuyRawItem(Clone)#2/add1");
+        Assert.Equal(2, run.Play.unLockManage.GetGuideStep());
+        run.Wait(1);
         Assert.Equal(hour, Fill(Hours));
         run.Click(Run.Info + "BuyRawPanel/Scroll View/Viewport/Content/BuyRawItem(Clone)/add1");
         Assert.Equal(3, run.Play.unLockManage.GetGuideStep());
