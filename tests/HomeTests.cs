@@ -64,8 +64,9 @@ public class HomeTests
         run.Play.myPLine.productLine[0].GetMoney(5e7);
         run.Play.GetMoney(5e7);
         run.Wait(5);
-        run.Play.myPLine.productLine[0].GetMoney(150);
         run.Play.GetMoney(150);
+        run.Wait(0.5f);
+        run.Play.myPLine.productLine[0].GetMoney(150);
         run.Wait(1);
         Assert.Equal(run.Play.flowMoney.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab2/NowMoney"));
         Assert.Equal(run.Play.fixedMoney.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
