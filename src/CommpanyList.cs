@@ -81,7 +81,7 @@ public class CommpanyList : BaseGmManage
         PlayerInfo player = GetObject<PlayerInfo>();
         for (int i = 0; i < listItem.Count; i++)
         {
-            Destroy(listItem[i].gameObject);
+            Destroy(listItem[i]);
         }
 
         listItem.Clear();
@@ -94,7 +94,7 @@ public class CommpanyList : BaseGmManage
             // button stay at the end.
             item.transform.SetSiblingIndex(item.transform.parent.childCount - 2);
             initCommpanyItem(item.transform, player.myPLine.productLine[i]);
-            item.gameObject.SetActive(true);
+            item.SetActive(true);
             listItem.Add(item);
         }
     }

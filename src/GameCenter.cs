@@ -321,7 +321,7 @@ public class GameCenter : BaseGmManage
     public void OnLogicAction(object obj)
     {
         frameTick++;
-        homeFrame.SetImageFillAmount(frameTick * timeRate + (float)nowTick / (float)adayTime);
+        homeFrame.SetImageFillAmount(frameTick * timeRate + (float)nowTick / adayTime);
         for (int i = 0; i < player.myPLine.productLine.Count; i++)
         {
             player.myPLine.productLine[i].OnFarem(timeRate);
@@ -456,7 +456,7 @@ public class GameCenter : BaseGmManage
 
     public void ChangADaySpeed(float i)
     {
-        float oldNowTime = (float)nowTick / (float)AdayTime;
+        float oldNowTime = (float)nowTick / AdayTime;
         AdayTime = (int)(MyConvert.StringToInt(new XmlData("DefaultValue")["real_time"]["value"]) / i) + 1;
         nowTick = (int)(oldNowTime * AdayTime) + 1;
     }

@@ -48,7 +48,7 @@ public class HintPanel : PopupUIbase
         {
             var btnNow = Instantiate(btnPrefab);
             btns.Add(btnNow);
-            btnNow.gameObject.SetActive(true);
+            btnNow.SetActive(true);
             btnNow.transform.SetParent(btnPrefab.transform.parent, false);
 
             btnNow.transform.GetChild(0).GetComponent<Text>().text = button[i];
@@ -89,7 +89,7 @@ public class HintPanel : PopupUIbase
         {
             var btnNow = Instantiate(btnPrefab);
             btns.Add(btnNow);
-            btnNow.gameObject.SetActive(true);
+            btnNow.SetActive(true);
             btnNow.transform.SetParent(btnPrefab.transform.parent, false);
 
             btnNow.transform.GetChild(0).GetComponent<Text>().text = button[i];

@@ -271,7 +271,7 @@ public class HomeFrame : BaseGmManage
     /// <param name="tran"></param>
     public void ChangeDay(int i, RectTransform tran)
     {
-        GameObject go = Instantiate(tran.gameObject) as GameObject;
+        GameObject go = Instantiate(tran.gameObject);
         go.transform.SetParent(tran.parent);
         go.transform.localScale = Vector3.one;
         float offset = 70;

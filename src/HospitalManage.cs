@@ -781,7 +781,7 @@ public class HospitalManage
         {
             int medpct = hosTechConfig.dataList[i]["medpct"].StringToInt();
             var sill = GetDataById(hosTechConfig.dataList[i]["id"]);
-            num=num+ ((float)sill.Lv / (float)(100 + sill.Lv)) * medpct;
+            num=num+ ((float)sill.Lv / (100 + sill.Lv)) * medpct;
             if (hosTechConfig.dataList[i]["id"]=="104")
             {
                 price = hosTechConfig.dataList[i]["price"].StringToInt();

@@ -61,7 +61,7 @@ public class HospitalPanel : BaseGmManage
         base.RefreshView();
 		var hos = play.hospital;
 		// A MaxHp of 0 makes this float division give NaN or infinity rather than throw.
-		imgProgress.fillAmount = (float)hos.hosHp / (float)hos.MaxHp;
+		imgProgress.fillAmount = (float)hos.hosHp / hos.MaxHp;
         // Thresholds: above 80% green, above 40% yellow, otherwise red; e.g. 50/100 gives 0.5,
         // which is yellow.
         if (imgProgress.fillAmount > 0.8)

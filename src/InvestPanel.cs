@@ -41,11 +41,11 @@ public class InvestPanel : BaseGmManage
 
 		// Child panels are initialised here because each reads its own widgets in Init before it
 		// can be shown.
-		horsePanel = transform.transform.Find("PlayHoursPanel").GetComponent<PlayHoursPanel>();
+		horsePanel = transform.Find("PlayHoursPanel").GetComponent<PlayHoursPanel>();
         horsePanel.Init();
 		buildPanel = transform.Find("BuildPanel").GetComponent<BuildPanel>();
 		buildPanel.Init();
-		managerPanel = transform.transform.Find("ManagerPanel").GetComponent<ManagerPanel>();
+		managerPanel = transform.Find("ManagerPanel").GetComponent<ManagerPanel>();
 		managerPanel.Init();
 		auctionPanel = transform.Find("AuctionPanel").GetComponent<AuctionPanel>();
 		auctionPanel.Init();
@@ -225,7 +225,7 @@ public class InvestPanel : BaseGmManage
     public  override void RefreshView()
     {
         base.RefreshView();
-        if (btnsPanel.gameObject.activeSelf)
+        if (btnsPanel.activeSelf)
         {
 			SetButtonPanel(true);
 		}

@@ -88,7 +88,7 @@ public class ItemManage {
     public T Instantiate<T>() {
         GameObject item = GetDisableItem();
         if (item == null) {
-            item = UnityEngine.Object.Instantiate(prefabItem.gameObject);
+            item = UnityEngine.Object.Instantiate(prefabItem);
             item.transform.localScale = Vector3.one;
             item.transform.SetParent(prefabItem.transform.parent, false);
 
@@ -107,7 +107,7 @@ public class ItemManage {
 
     public void ClearAll() {
         for (int i = 0; i < itemList.Count; i++) {
-            MonoBehaviour.Destroy(itemList[i].gameObject);
+            MonoBehaviour.Destroy(itemList[i]);
         }
         itemList.Clear();
     }

@@ -107,7 +107,7 @@ public class ManagerManage
             // matches the company the skill belongs to.
             if (managers[i].Com == com && managers[i].Com == managers[i].Company && managers[i].Type == type)
             {
-                return (int)managers[i].Value;
+                return managers[i].Value;
             }
         }
         return 0;

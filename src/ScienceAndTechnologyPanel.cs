@@ -33,7 +33,7 @@ public class ScienceAndTechnologyPanel : BaseGmManage
         sATKind = ScrollContent.GetComponent<SATKindItem>();
         sATKind.Init();    //初始化
 
-        scienceinfo.gameObject.SetActive(false);
+        scienceinfo.SetActive(false);
 
         btnBack = transform.Find("Bottom").Find("Back").GetComponent<ButtonExtend>();
         labtitle = btnBack.transform.parent.Find("Text").GetComponent<Text>();

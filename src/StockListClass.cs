@@ -232,7 +232,7 @@ public class StockInfo {
     }
 
     public float GetHaveRotio() {
-        return (float)stock.HaveNum / (float)stock.MaxNum;
+        return (float)stock.HaveNum / stock.MaxNum;
     }
     public void DailyNum(System.DateTime date) {
         // Time.Day is compared with DayOfYear, so the stored Day holds the day of the year; a new
@@ -253,7 +253,7 @@ public class StockInfo {
            
             // The cost basis becomes a weighted average, for example 100 shares at 10 plus 50
             // bought at 16 gives 12; selling leaves it unchanged.
-            stock.GetPrice = getPrice * ((float)haveNum / (float)(haveNum + i)) + sellPrice * ((float)i / (float)(haveNum + i));
+            stock.GetPrice = getPrice * ((float)haveNum / (haveNum + i)) + sellPrice * ((float)i / (haveNum + i));
 
         }
         stock.HaveNum += i;
