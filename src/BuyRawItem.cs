@@ -31,7 +31,6 @@ public class BuyRawItem : BaseGmManage
         base.Init();
         labMoney = transform.Find("Money").GetComponent<Text>();
         labNum = transform.Find("labNum").GetComponent<Text>();
-        labMoney = transform.Find("Money").GetComponent<Text>();
         labName = transform.Find("Name").GetComponent<Text>();
         btnAdd10 = transform.Find("add10").GetComponent<ButtonExtend>();
         btnAdd1 = transform.Find("add1").GetComponent<ButtonExtend>();

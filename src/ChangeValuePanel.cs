@@ -194,9 +194,8 @@ public class ChangeValuePanel : PopupUIbase
             {
                 num = 0;
             }
-            int numMax = 0;
             // Max blocks the player can afford, truncated: 25000 available gives 2.
-            numMax =(int)(player.GetAllUseMoney() / price);
+            int numMax =(int)(player.GetAllUseMoney() / price);
             if (num > numMax) { num = numMax; }
             SetTotalMoney(num * price);
             labNum.text = num.ToString();
@@ -263,9 +262,8 @@ public class ChangeValuePanel : PopupUIbase
             {
                 num = 0;
             }
-            int numMax = 0;
             // Bounded by the company's money instead of the player's.
-            numMax = (int)(com.money / price);
+            int numMax = (int)(com.money / price);
 
             if (num > numMax) { num = numMax; }
             SetTotalMoney(num*price);
@@ -330,10 +328,9 @@ public class ChangeValuePanel : PopupUIbase
             {
                 num = 0;
             }
-            long numMax = 0;
             // The cast applies before the division, so the money is truncated to a whole number
             // first and then divided by the integer price.
-            numMax = (long)player.GetAllUseMoney() / price;
+            long numMax = (long)player.GetAllUseMoney() / price;
             if (num > numMax) { num = numMax; }
             SetTotalMoney(num * price);
             labNum.text = num.ToString();

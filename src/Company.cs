@@ -425,8 +425,6 @@ public class ProductLine : Industry
     {
         XmlData indata=new XmlData("Item");
         XmlData companyInfo=new XmlData("Company");
-       // needItem is not used later; SetProductId builds needitem.
-       var needItem=indata[productId]["makeneed"].Split(';');
         makeCost = MyConvert.StringToFloat(indata[productId]["makecost"]);
         makeSpeed = MyConvert.StringToFloat(indata[productId]["makespeed"]);
         data.Staffs.Wages = MyConvert.StringToInt(companyInfo[data.Typeid]["makewages"]);
@@ -485,8 +483,7 @@ public class ProductLine : Industry
                     return; }
         }
 
-        float plan = nowPlan;
-        var addPlan = plan * makeNum;
+        var addPlan = nowPlan * makeNum;
        // Progress builds up over time; whole units are produced when it is above 1, and the
        // fraction carries over.
        data.Lastplan+= addPlan;
@@ -511,14 +508,11 @@ public class ProductLine : Industry
         // Takes the finished but not yet collected amount, charging the raw materials it needs
         // with the cost bonus applied.
         int make = Mathf.FloorToInt(num + lastNum - getNum);
-        var debug = "  已取:" + getNum + "  消耗:";
         for(int i=0;i<needitem.Length;i++)
         {
             needitem[i].Use = make * needitem[i].Num*player.GetMakeCostAddition(productId,data.Typeid);
             player.packet.UseItem(needitem[i].Id,needitem[i].Use);
-            debug += "--" + needitem[i].Id + ":" + needitem[i].Use+"个";
         }
-        var cost = make * makeCost*player.GetMakeCostAddition(productId, data.Typeid);
         num = num + lastNum - getNum - make;
         getNum = 0;
         return make;
@@ -647,11 +641,10 @@ public class Market : Industry
         {
             // With nothing in stock no sales progress builds up.
             if (player.packet.getNum(productId) == 0) { base.OnFarem(nowPlan);return; }
-        float plan = nowPlan;
             if (sellNum <= 0) {
                 base.OnFarem(nowPlan);
                 return; }
-            var addPlan = plan * sellNum;
+            var addPlan = nowPlan * sellNum;
         data.Lastplan += addPlan;
             if (data.Lastplan > 1)
             {

@@ -24,9 +24,7 @@ public class CompanyManage {
     public List<CompanyData> Save() {
         var list = new List<CompanyData>();
         for (int i = 0; i < productLine.Count; i++) {
-            CompanyData data = new CompanyData();
-
-            data = productLine[i].Save();
+            CompanyData data = productLine[i].Save();
 
             list.Add(data);
         }

@@ -335,8 +335,6 @@ public class GameCenter : BaseGmManage
 
         player.GetMoney(MyConvert.StringToInt(Default["start_money"]["value"]));
 
-        XmlData child = new XmlData("Company");
-
         Company coffeeComany = new Company(player, "1");
         player.myPLine.AddIndustry(coffeeComany);
 

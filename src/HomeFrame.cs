@@ -301,12 +301,10 @@ public class HomeFrame : BaseGmManage
     string GetYearNumToString(int num)
     {
         string str = string.Empty;
-        int i = 0;
         while (num > 0)
         {
             str = Unit.NumUnit[num % 10] + str;
             num = num / 10;
-            i++;
         }
         return str;
     }

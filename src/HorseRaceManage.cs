@@ -119,7 +119,6 @@ public class HorseRaceManage
         raceData.NowSkip = 0;
         raceData.Time = ToolExent.toSaveTime(player.GameTime());
         raceData.PhaseNum++;
-        string value = string.Empty;
         raceData.Horses.Add(new HorseData());
         raceData.Horses[0].Num = 0;
         raceData.Horses[0].BuyNum = 0;
@@ -213,8 +212,7 @@ public class HorseRaceManage
     /// <returns></returns>
     float CaculeWinMoney(HorseData winHorse)
     {
-        float ormount = winHorse.BuyNum * winHorse.Odds*price;
-        return ormount;
+        return winHorse.BuyNum * winHorse.Odds*price;
     }
 
     bool JusdgeIsSame(int num)

@@ -349,8 +349,7 @@ public class HospitalManage
     /// <returns></returns>
     public int GetlastDay()
     {
-         int day = (play.GameTime() - data.StateTime.ToDateTime()).Days;
-        return day;
+        return (play.GameTime() - data.StateTime.ToDateTime()).Days;
        
     }
     /// <summary>
@@ -731,8 +730,7 @@ public class HospitalManage
     public void RefreshTime(DateTime now)
     {
        
-        List < UpdateSATDate > _update= new List<UpdateSATDate>();
-        _update = update.Values.ToList();
+        List<UpdateSATDate> _update = update.Values.ToList();
         for (int i=0;i< _update.Count;i++)
         {
             // The upgrade finishes when start + (Time-1) days is before now. A copy of the values

@@ -156,8 +156,6 @@ public class HospitalPanel : BaseGmManage
 		ButtonExtend btnClick = item.Find("Button").GetComponent<ButtonExtend>();
 		if (update == null)
         {
-			var skillData = skill;
-
             if (skill.Id == "104")
             {
 				btnClick.transform.GetChild(0).GetComponent<Text>().text = "研究";
@@ -166,14 +164,14 @@ public class HospitalPanel : BaseGmManage
             {
 				btnClick.transform.GetChild(0).GetComponent<Text>().text = "升级";
 			}
-			item.Find("name/money").GetComponent<Text>().text = "花费:"+ skillData.Money.ToUnitString("F0");
+			item.Find("name/money").GetComponent<Text>().text = "花费:"+ skill.Money.ToUnitString("F0");
 			btnClick.interactable = true;
 			btnClick.gameObject.SetActive(true);
 			item.Find("Maxlv").gameObject.SetActive(false);
 			btnClick.onClick_RemoveAllListener();
 			btnClick.onClick_AddListener(() => {
 				// Redraws only when AddUpdata returns true.
-				if (hos.AddUpdata(skillData.Id, play.GameTime(), MyConvert.StringToInt(hos.hosTechConfig[skillData.Id]["time"])))
+				if (hos.AddUpdata(skill.Id, play.GameTime(), MyConvert.StringToInt(hos.hosTechConfig[skill.Id]["time"])))
 				{
 					RefreshView();
 				}

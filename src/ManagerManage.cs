@@ -73,10 +73,6 @@ public class ManagerManage
             {
                 SetManagerSkillInfo(this.data.Managers[i]);
             }
-            for (int i = 0; i < this.data.Managers.Count; i++)
-            {
-                SetManagerSkillInfo(this.data.Managers[i]);
-            }
         }
 
     }

@@ -26,7 +26,6 @@ public class SATKindItem : BaseGmManage
 
     public void InitShow(string id)
     {
-		XmlData data1 = new XmlData("Company");
 		ScienceATechnoloyData[] satdatas = this.GetObject<PlayerInfo>().SatManage.GetAllSATData();
 		HideAllItem();
 		for (int i = 0; i < satdatas.Length; i++)
