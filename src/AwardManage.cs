@@ -48,8 +48,8 @@ public class AwardManage
         switch (id)
         {
             case AdAwardType.money:
-                int week = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
-                if (week != data.Data[(int)id])
+                int period = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
+                if (period != data.Data[(int)id])
                 {
                     return true;
                 }
@@ -57,22 +57,22 @@ public class AwardManage
             case AdAwardType.hp:
                 // Month alone repeats yearly, so a claim in the same month a year later still
                 // counts as claimed.
-                week = play.GameTime().Month;//记录每月几
-                if (week != data.Data[(int)id])
+                period = play.GameTime().Month;//记录每月几
+                if (period != data.Data[(int)id])
                 {
                     return true;
                 }
                 return false;
             case AdAwardType.timeback:
-                week = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
-                if (week != data.Data[(int)id])
+                period = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
+                if (period != data.Data[(int)id])
                 {
                     return true;
                 }
                 return false;
             case AdAwardType.Indinvitation:
-                week = play.GameTime().Month;//记录每月几
-                if (week != data.Data[(int)id])
+                period = play.GameTime().Month;//记录每月几
+                if (period != data.Data[(int)id])
                 {
                     return true;
                 }
@@ -88,20 +88,20 @@ public class AwardManage
         switch (id)
         {
             case AdAwardType.money:
-                int week = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
-                data.Data[(int)id]=week;
+                int period = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
+                data.Data[(int)id]=period;
                 break;
             case AdAwardType.hp:
-                week = play.GameTime().Month;//记录每月几
-                data.Data[(int)id] = week;
+                period = play.GameTime().Month;//记录每月几
+                data.Data[(int)id] = period;
                 break;
             case AdAwardType.timeback:
-                week = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
-                data.Data[(int)id] = week;
+                period = (int)System.Math.Ceiling((play.GameTime() - Unit.StartTime).TotalDays) / 7;//记录每周几
+                data.Data[(int)id] = period;
                 break;
             case AdAwardType.Indinvitation:
-                week = play.GameTime().Month;//记录每月几
-                data.Data[(int)id] = week;
+                period = play.GameTime().Month;//记录每月几
+                data.Data[(int)id] = period;
                 break;
         }
     }

@@ -46,18 +46,18 @@ public class BuildChangeSllot : PopupUIbase
             // Several product lines can share a company, so duplicate company ids are skipped.
             if(com.Contains(comid))
             { continue; }
-            BuildChangeSllotItem item1 = item.Instantiate();
-            item1.InitShow(build.Com == comid, xmldata[comid]["name"] + "公司",  () =>
+            BuildChangeSllotItem comItem = item.Instantiate();
+            comItem.InitShow(build.Com == comid, xmldata[comid]["name"] + "公司",  () =>
             {
                 play.buildManage.SetBuildCom(build,comid);
                 HideView();
             });
             com.Add(comid);
         }
-        BuildChangeSllotItem item2 = item.Instantiate();
+        BuildChangeSllotItem idleItem = item.Instantiate();
         // The idle entry is selected when the property has no company, whether that value is empty
         // or null.
-        item2.InitShow(build.Com == string.Empty||build.Com==null, "闲置", () =>
+        idleItem.InitShow(build.Com == string.Empty||build.Com==null, "闲置", () =>
         {
             play.buildManage.SetBuildCom(build, string.Empty);
             HideView();
@@ -84,8 +84,8 @@ public class BuildChangeSllot : PopupUIbase
             string comid = play.myPLine.productLine[i].typeid;
             if (com.Contains(comid))
             { continue; }
-            BuildChangeSllotItem item1 = item.Instantiate();
-            item1.InitShow(false , xmldata[comid]["name"] + "公司", () =>
+            BuildChangeSllotItem comItem = item.Instantiate();
+            comItem.InitShow(false , xmldata[comid]["name"] + "公司", () =>
             {
                 if (play.collect.UseItem("100", 1))
                 {

@@ -49,7 +49,7 @@ public class ChangeProductPanel : PopupUIbase
         for (int i = 0; i < play.SatManage.products[industry.com.typeid].Count; i++)
         {
             ChangeProductItem item;
-            string id =  ( itemData[play.SatManage.products[industry.com.typeid][i]]["name"]);
+            string name = itemData[play.SatManage.products[industry.com.typeid][i]]["name"];
             string pid = play.SatManage.products[industry.com.typeid][i];
             if ( !isSell)
             {
@@ -66,17 +66,17 @@ public class ChangeProductPanel : PopupUIbase
                     item = items[i];
                 }
                
-                string[] str1 = itemData[play.SatManage.products[industry.com.typeid][i]]["makeneed"].Split(';');
-                string[] str = new string[str1.Length+1];
-                for (int j = 0; j < str1.Length; j++)
+                string[] makeNeeds = itemData[play.SatManage.products[industry.com.typeid][i]]["makeneed"].Split(';');
+                string[] raw = new string[makeNeeds.Length+1];
+                for (int j = 0; j < makeNeeds.Length; j++)
                 {
-                    var str2 = str1[j].Split('|');
-                    if (str2[0] == "-1") continue;
-                    str[j] = itemData[str2[0]]["name"] + "x" + MyConvert.StringToFloat(str2[1]);
+                    var need = makeNeeds[j].Split('|');
+                    if (need[0] == "-1") continue;
+                    raw[j] = itemData[need[0]]["name"] + "x" + MyConvert.StringToFloat(need[1]);
                 }
-                str[str1.Length] = "加工成本:"+MyConvert.StringToFloat(itemData[pid]["makecost"])* this.GetObject<PlayerInfo>().GetMakeCostAddition(pid, industry.com.typeid);
+                raw[makeNeeds.Length] = "加工成本:"+MyConvert.StringToFloat(itemData[pid]["makecost"])* this.GetObject<PlayerInfo>().GetMakeCostAddition(pid, industry.com.typeid);
                 
-                item.SetText(id, itemData[pid]["icon"], str);
+                item.SetText(name, itemData[pid]["icon"], raw);
                 item.OnSelect = () =>
                 {
                     if (nowSelect != null)
@@ -111,7 +111,7 @@ public class ChangeProductPanel : PopupUIbase
                     item = items[i];
                 }
 
-                item.SetText(id, itemData[pid]["icon"], new[] {this.GetObject<PlayerInfo>().packet.getNum(pid).ToString("F0"), "单价:"+ (this.GetObject<PlayerInfo>().GetItemSellPrice(pid) * play.GetMarketSellPriceAddition(pid, industry.com.typeid)).ToString("F0") },true);
+                item.SetText(name, itemData[pid]["icon"], new[] {this.GetObject<PlayerInfo>().packet.getNum(pid).ToString("F0"), "单价:"+ (this.GetObject<PlayerInfo>().GetItemSellPrice(pid) * play.GetMarketSellPriceAddition(pid, industry.com.typeid)).ToString("F0") },true);
                 item.OnSelect = () =>
                 {
                     if (nowSelect != null)

@@ -778,8 +778,8 @@ public class HospitalManage
 		for (int i = 0; i < hosTechConfig.dataList .Count; i++)
         {
             int medpct = hosTechConfig.dataList[i]["medpct"].StringToInt();
-            var sill = GetDataById(hosTechConfig.dataList[i]["id"]);
-            num=num+ ((float)sill.Lv / (100 + sill.Lv)) * medpct;
+            var skill = GetDataById(hosTechConfig.dataList[i]["id"]);
+            num=num+ ((float)skill.Lv / (100 + skill.Lv)) * medpct;
             if (hosTechConfig.dataList[i]["id"]=="104")
             {
                 price = hosTechConfig.dataList[i]["price"].StringToInt();

@@ -38,9 +38,9 @@ public class HttpManage : BaseGmManage
     {
         if (!PlayerPrefs.HasKey("id"))
         {
-            Dictionary<string, object> date = new Dictionary<string, object>();
-            date.Add("params", Unit.channel_id + "$" + SystemInfo.deviceUniqueIdentifier);
-            SendMessage("CreateAccount", date, delegate (Dictionary<string, object> callback)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("params", Unit.channel_id + "$" + SystemInfo.deviceUniqueIdentifier);
+            SendMessage("CreateAccount", data, delegate (Dictionary<string, object> callback)
             {
                 if (callback != null)
                 {
@@ -58,21 +58,21 @@ public class HttpManage : BaseGmManage
         }
         else
         {
-            Dictionary<string, object> date = new Dictionary<string, object>();
-            date.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id"));
-            SendMessage("Login", date, delegate (Dictionary<string, object> callback)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id"));
+            SendMessage("Login", data, delegate (Dictionary<string, object> callback)
             {
-                Dictionary<string, object> a = callback["result"] as Dictionary<string, object>;
-                string b = a["month_card"].ToString();
-                if (b != string.Empty)
+                Dictionary<string, object> result = callback["result"] as Dictionary<string, object>;
+                string monthCard = result["month_card"].ToString();
+                if (monthCard != string.Empty)
                 {
-                    a["month_card"] = Json.Deserialize(b);
+                    result["month_card"] = Json.Deserialize(monthCard);
                 }
 
-                if (a.ContainsKey("can_daily_charge"))
+                if (result.ContainsKey("can_daily_charge"))
                 {
 
-                    if (a["can_daily_charge"].Equals(true))
+                    if (result["can_daily_charge"].Equals(true))
                     {
                         GetObject<PlayerInfo>().unLockManage.Isfrist = true;
                     }
@@ -85,7 +85,7 @@ public class HttpManage : BaseGmManage
                 {
                     action.Invoke();
                 }
-                Unit.loginData = a;
+                Unit.loginData = result;
 
             });
         }
@@ -100,12 +100,12 @@ public class HttpManage : BaseGmManage
     {
         if (Unit.loginData != null)
         {
-            Dictionary<string, object> date = new Dictionary<string, object>();
-            date.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + chargeID);
-            SendMessage("ChargeRequest", date, delegate (Dictionary<string, object> callback)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + chargeID);
+            SendMessage("ChargeRequest", data, delegate (Dictionary<string, object> callback)
             {
-                Dictionary<string, object> a = callback["result"] as Dictionary<string, object>;
-                CallBack.Invoke(a);
+                Dictionary<string, object> result = callback["result"] as Dictionary<string, object>;
+                CallBack.Invoke(result);
             });
         }
         else
@@ -124,14 +124,14 @@ public class HttpManage : BaseGmManage
     {
         if (Unit.loginData != null)
         {
-            Dictionary<string, object> date = new Dictionary<string, object>();
-            date.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id);
-            SendMessage("ChargeVerify", date, delegate (Dictionary<string, object> callback)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id);
+            SendMessage("ChargeVerify", data, delegate (Dictionary<string, object> callback)
             {
-                Dictionary<string, object> a = callback["result"] as Dictionary<string, object>;
-                if (CallBack != null && a != null)
+                Dictionary<string, object> result = callback["result"] as Dictionary<string, object>;
+                if (CallBack != null && result != null)
                 {
-                    CallBack.Invoke(a);
+                    CallBack.Invoke(result);
                 }
             });
         }
@@ -151,12 +151,12 @@ public class HttpManage : BaseGmManage
     {
         if (Unit.loginData != null)
         {
-            Dictionary<string, object> date = new Dictionary<string, object>();
-            date.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id);
-            SendMessage("getCardReward", date, delegate (Dictionary<string, object> callback)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id);
+            SendMessage("getCardReward", data, delegate (Dictionary<string, object> callback)
             {
-                Dictionary<string, object> a = callback["result"] as Dictionary<string, object>;
-                CallBack.Invoke(a);
+                Dictionary<string, object> result = callback["result"] as Dictionary<string, object>;
+                CallBack.Invoke(result);
             });
         }
         else
@@ -176,11 +176,11 @@ public class HttpManage : BaseGmManage
         int id = 11;
         if (Unit.loginData != null)
         {
-            Dictionary<string, object> date = new Dictionary<string, object>();
-            date.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id);
-            SendMessage("ChargeRequest", date, delegate (Dictionary<string, object> callback)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id);
+            SendMessage("ChargeRequest", data, delegate (Dictionary<string, object> callback)
             {
-                Dictionary<string, object> a = callback["result"] as Dictionary<string, object>;
+                Dictionary<string, object> result = callback["result"] as Dictionary<string, object>;
                 CallBack.Invoke(callback);
             });
         }
@@ -198,11 +198,11 @@ public class HttpManage : BaseGmManage
     /// </summary>
     public void SendChargeGetReward(string id, double num)
     {
-        Dictionary<string, object> date = new Dictionary<string, object>();
-        date.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id + "$" + num);
-        SendMessage("ChargeGetReward", date, delegate (Dictionary<string, object> callback)
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("params", Unit.channel_id + "$" + PlayerPrefs.GetString("id") + "$" + id + "$" + num);
+        SendMessage("ChargeGetReward", data, delegate (Dictionary<string, object> callback)
         {
-            Dictionary<string, object> a = callback["result"] as Dictionary<string, object>;
+            Dictionary<string, object> result = callback["result"] as Dictionary<string, object>;
         });
     }
     #endregion
@@ -234,13 +234,13 @@ public class HttpManage : BaseGmManage
 
                 if (CallBack != null)
                 {
-                    Dictionary<string, object> a = Json.Deserialize(www.text) as Dictionary<string, object>;
-                    if (a.ContainsKey("error"))
+                    Dictionary<string, object> result = Json.Deserialize(www.text) as Dictionary<string, object>;
+                    if (result.ContainsKey("error"))
                     {
                     }
                     else
                     {
-                        CallBack.Invoke(a);
+                        CallBack.Invoke(result);
                     }
                 }
             }

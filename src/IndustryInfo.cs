@@ -307,11 +307,11 @@ public class IndustryInfo : BaseGmManage
 
             // Reuses a hidden row before creating a new one, so the number of rows never grows
             // past the largest rawList seen.
-            RawItem item1 = GetDisableItem();
-            if (item1 != null)
+            RawItem freeItem = GetDisableItem();
+            if (freeItem != null)
             {
-                item1.InitMakeNeed(rawList[i], industry);
-                item1.ShowView();
+                freeItem.InitMakeNeed(rawList[i], industry);
+                freeItem.ShowView();
             }
             else
             {

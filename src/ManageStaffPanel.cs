@@ -243,15 +243,15 @@ public class ManageStaffPanel : PopupUIbase
                     return;
                 }
                 // If the growth exceeds the unassigned pool, the pool is set to the new growth
-                // plus the old pool; otherwise staff leave going from so down to num.
-                int so = indus.GetAllStaff();
-                if (num - so > indus.staffs.Num)
+                // plus the old pool; otherwise staff leave going from allStaff down to num.
+                int allStaff = indus.GetAllStaff();
+                if (num - allStaff > indus.staffs.Num)
                 {
-                    indus.SetStaffs(num - so + indus.staffs.Num);
+                    indus.SetStaffs(num - allStaff + indus.staffs.Num);
                 }
                 else
                 {
-                    indus.SetStaffLeave(so, num);
+                    indus.SetStaffLeave(allStaff, num);
                 }
                 indus.UseMoney(allFee);
                 this.GetObject<IndustryInfo>().RefreshLabel(false);

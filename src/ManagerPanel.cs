@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// the market.
 /// </summary>
 public class ManagerPanel : BaseGmManage {
-    public ItemManage<ManagerItemPanel> auctionItem;
+    public ItemManage<ManagerItemPanel> managerItem;
     ButtonExtend btnBack = null;
     Text labTitle = null;
     Text labBottomTitile = null;
@@ -23,8 +23,8 @@ public class ManagerPanel : BaseGmManage {
         Btnrefresh = transform.Find("refresh").GetComponent<ButtonExtend>();
         labBottomTitile = transform.parent.Find("Bottom/Text").GetComponent<Text>();
         labTitle = transform.Find("Text").GetComponent<Text>();
-        auctionItem = new ItemManage<ManagerItemPanel>(transform.Find("Scroll View/Viewport/Content").Find("ManagerPanel").GetComponent<ManagerItemPanel>());
-        auctionItem.prefabItem.HideView();
+        managerItem = new ItemManage<ManagerItemPanel>(transform.Find("Scroll View/Viewport/Content").Find("ManagerPanel").GetComponent<ManagerItemPanel>());
+        managerItem.prefabItem.HideView();
         Btnrefresh.onClick_AddListener(() => {
             ObjectManage.GM.GetObject<HintPanel>().ShowHint(string.Empty, "刷新将消耗个人资金" + refreshMoney, new string[] { "取消", "确定" }, new UnityEngine.Events.UnityAction[] {
                 ()=>{ObjectManage.GM.GetObject<HintPanel>().HideView();},
@@ -53,20 +53,20 @@ public class ManagerPanel : BaseGmManage {
         if (play == null) {
             play = GetObject<PlayerInfo>();
         }
-        auctionItem.HideAll();
+        managerItem.HideAll();
         labTitle.text = "人才市场";
         for (int index = 0; index < play.managers.talent.Count; index++) {
-            ManagerItemPanel temp = auctionItem.Instantiate();
+            ManagerItemPanel item = managerItem.Instantiate();
             SaveDataPacket.ManagerData mdata = play.managers.talent[index];
             // Config lookups chain id -> passive skill id -> description; a talent whose Id or
             // passive is missing from config makes this line throw.
             string ability = play.managers.SkillConfig[play.managers.ManagerConfig[mdata.Id]["passive"]]["desc"] + " " + mdata.Value + "%";
             string name = play.managers.ManagerConfig[mdata.Id]["name"] + "    " + play.managers.ManagerConfig[mdata.Id]["level"];
-            string lateId = play.auction.auctionConfig[mdata.Likeid]["name"] + "x1/年   \n藏品数:" + play.collect.getNum(mdata.Likeid);
+            string like = play.auction.auctionConfig[mdata.Likeid]["name"] + "x1/年   \n藏品数:" + play.collect.getNum(mdata.Likeid);
             // Icon numbers in config start at 1 and headIcon indexes from 0, so icon "3" uses
             // headIcon[2].
             int icon = MudTool.MyConvert.StringToInt(play.managers.ManagerConfig[mdata.Id]["icon"]) - 1;
-            temp.InitShowView(GameCenter.Single.headIcon[icon], name, ability, lateId, () => {
+            item.InitShowView(GameCenter.Single.headIcon[icon], name, ability, like, () => {
                 // mdata is a fresh local on each pass, so each item's callback hires its own
                 // talent; the list is then rebuilt without the hired entry.
                 play.managers.OfficeManager(mdata);

@@ -44,16 +44,16 @@ public class RawItem : BaseGmManage
         itemName = name.text;
         icon.gameObject.SetActive(true);
         icon.sprite = GameCenter.Single.LoadIcon(mItem[makeneed]["icon"]);
-        float a = play.GetItemSpread(itemID);
-        trend.text = (a).ToString("F0");
+        float spread = play.GetItemSpread(itemID);
+        trend.text = spread.ToString("F0");
         // A rising price is red with an explicit "+"; a falling one is green and keeps its own
         // minus sign.
-        if (a > 0)
+        if (spread > 0)
         {
             trend.color = ConfigColor.red;
-            trend.text = "+" + (a).ToString("F0");
+            trend.text = "+" + spread.ToString("F0");
         }
-        else if (a < 0)
+        else if (spread < 0)
         {
             trend.color = ConfigColor.greenColor;
         }

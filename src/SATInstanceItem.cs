@@ -91,8 +91,8 @@ public class SATInstanceItem : BaseGmManage
 			// Days left are the upgrade duration minus the whole game days since it started;
 			// partial days are not counted.
 			TimeSpan span = play.GameTime() - updata.StratTime.ToDateTime();
-			float value1 = updata.Time - span.Days;
-			maxlv.text = "剩余时间:" + value1.ToString("F0") + "天";
+			float leftDays = updata.Time - span.Days;
+			maxlv.text = "剩余时间:" + leftDays.ToString("F0") + "天";
         }
 		else if (lv == 0)
 		{

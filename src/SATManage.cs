@@ -161,7 +161,7 @@ public class SATManage {
         // The enumerator is stepped Count times by hand, which assumes SATDByID does not change
         // during the loop.
         var lvs = SATDByID.Values.GetEnumerator();
-        float a = 0;
+        float addition = 0;
         for (int i = 0; i < SATDByID.Count; i++) {
             lvs.MoveNext();
             if (lvs.Current.Lv <= 0) continue;
@@ -172,12 +172,12 @@ public class SATManage {
                 if (StringContainsString(data[lvs.Current.Id]["product"], id)) {
                     // The bonus scales linearly with level, so a value of 0.05 at level 3 adds
                     // 0.15.
-                    a += data[lvs.Current.Id]["value"].StringToFloat() * lvs.Current.Lv;
+                    addition += data[lvs.Current.Id]["value"].StringToFloat() * lvs.Current.Lv;
                 }
             }
         }
         lvs.Dispose();
-        return a;
+        return addition;
     }
 
     /// <summary>

@@ -28,11 +28,11 @@ public class SetManagersPanel : PopupUIbase {
             // Only managers that are free or already placed at this company are offered, so one
             // manager never holds two companies through this popup.
             if (mdata.Com == string.Empty || mdata.Com == null || mdata.Com == com.typeid) {
-                SetManagersItem x = itemlist.Instantiate();
+                SetManagersItem item = itemlist.Instantiate();
                 string name = play.managers.ManagerConfig[mdata.Id]["name"] + "   " + play.managers.ManagerConfig[mdata.Id]["level"] + "   " + play.auction.auctionConfig[mdata.Likeid]["name"];
                 string passe = play.managers.SkillConfig[play.managers.ManagerConfig[mdata.Id]["passive"]]["desc"] + " " + mdata.Value + "%";
                 int icon = MudTool.MyConvert.StringToInt(play.managers.ManagerConfig[mdata.Id]["icon"]) - 1;
-                x.InitView(GameCenter.Single.headIcon[icon], name, passe, () => {
+                item.InitView(GameCenter.Single.headIcon[icon], name, passe, () => {
                     // The previous manager is released first so its Com does not keep pointing at
                     // this company.
                     if(com.manager.Id!= string.Empty&&com.manager.Id != null)
@@ -45,9 +45,9 @@ public class SetManagersPanel : PopupUIbase {
                     HideView();
                 });
                 if (mdata.Com == com.typeid) {
-                    x.SetSelect();
+                    item.SetSelect();
                 } else {
-                    x.SetCancel();
+                    item.SetCancel();
                 }
                 
             }
@@ -56,9 +56,9 @@ public class SetManagersPanel : PopupUIbase {
         if (play.managers.managers.Count == 0) {
             text.SetActive(true);
         } else {
-            SetManagersItem z = itemlist.Instantiate();
+            SetManagersItem vacantItem = itemlist.Instantiate();
             text.SetActive(false);
-            z.InitView(null, "空缺该职位", string.Empty, () => {
+            vacantItem.InitView(null, "空缺该职位", string.Empty, () => {
                 if(com.manager.Id!= string.Empty&&com.manager.Id != null)
                 {
                     play.managers.GetManager(com.manager.Id).Com = string.Empty;
@@ -68,9 +68,9 @@ public class SetManagersPanel : PopupUIbase {
                 HideView();
             });
             if (com.manager.Id == string.Empty||com.manager.Id==null) {
-                z.SetSelect();
+                vacantItem.SetSelect();
             } else {
-                z.SetCancel();
+                vacantItem.SetCancel();
             }
         }
         ShowView();

@@ -38,9 +38,9 @@ public class StockListClass {
         player = play;
         stocklist = new List<StockInfo>();
 
-        var str = new XmlData("DefaultCom");
+        var config = new XmlData("DefaultCom");
         for (int i = 0; i < data.Count; i++) {
-            var info = new StockInfo(str[data[i].Id], data[i]);
+            var info = new StockInfo(config[data[i].Id], data[i]);
             stocklist.Add(info);
         }
 
@@ -66,17 +66,17 @@ public class StockListClass {
     /// share, num is 0 and the result is NaN.
     /// </summary>
     public float GetIndexNum() {
-        float t = 0;
+        float money = 0;
         double num = 0;
         for (int i = 0; i < stocklist.Count; i++) {
-            t += (stocklist[i].maxNum - stocklist[i].haveNum) * stocklist[i].sellPrice;
+            money += (stocklist[i].maxNum - stocklist[i].haveNum) * stocklist[i].sellPrice;
             num += (stocklist[i].maxNum - stocklist[i].haveNum);
         }
-        return (float)(t / num * 40d);
+        return (float)(money / num * 40d);
     }
     public void InitByConfig() {
-        var str = new XmlData("DefaultCom");
-        foreach (System.Collections.Generic.KeyValuePair<string, System.Collections.Generic.Dictionary<string, string>> item in str.data) {
+        var config = new XmlData("DefaultCom");
+        foreach (KeyValuePair<string, Dictionary<string, string>> item in config.data) {
             StockInfo info = new StockInfo(item.Value, player);
             stocklist.Add(info);
         }
@@ -100,7 +100,7 @@ public class StockListClass {
 
 
     public int GetAddtion(string typeid,string com) {
-        int a = 0;
+        int addition = 0;
         for (int i = 0; i < StockTech.Count; i++) {
             if (StockTech[i].com == com&& StockTech[i].type == typeid) {
                 var stock = GetStockByID(stockTech[i].stockID);
@@ -109,12 +109,12 @@ public class StockListClass {
                     // Every threshold passed adds its value, so holding 35% against needpct
                     // 10;30;50 adds value[0]+value[1].
                     if (num > stockTech[i].needpct[j]) {
-                        a += stockTech[i].value[j];
+                        addition += stockTech[i].value[j];
                     }
                 }
             }
         }
-        return a;
+        return addition;
     }
 
     public int GetMakeRawAddtion(string com) {
@@ -143,21 +143,21 @@ public class StockListClass {
     }
 
     public float GetTodayAverage() {
-        float a = 0;
+        float average = 0;
         for (int i = 0; i < stocklist.Count; i++) {
-            a += stocklist[i].GetRateOfRise();
+            average += stocklist[i].GetRateOfRise();
         }
         // Dividing by an empty stock list gives NaN.
-        a = a / stocklist.Count;
-        return a;
+        average = average / stocklist.Count;
+        return average;
     }
 
     public float GetAllStockMoney() {
-        float a = 0;
+        float money = 0;
         for (int i = 0; i < stocklist.Count; i++) {
-            a += stocklist[i].haveNum * stocklist[i].sellPrice;
+            money += stocklist[i].haveNum * stocklist[i].sellPrice;
         }
-        return a;
+        return money;
     }
 }
 
