@@ -40,9 +40,9 @@ public class BuildChangeSllot : PopupUIbase
 
         item.HideAll();
         com.Clear();
-        for (int i = 0; i < play.myPLine.productLine.Count; i++)
+        for (int i = 0; i < play.companyManage.companies.Count; i++)
         {
-            string comid = play.myPLine.productLine[i].typeid;
+            string comid = play.companyManage.companies[i].typeid;
             // Several product lines can share a company, so duplicate company ids are skipped.
             if(com.Contains(comid))
             { continue; }
@@ -79,9 +79,9 @@ public class BuildChangeSllot : PopupUIbase
 
         item.HideAll();
         com.Clear();
-        for (int i = 0; i < play.myPLine.productLine.Count; i++)
+        for (int i = 0; i < play.companyManage.companies.Count; i++)
         {
-            string comid = play.myPLine.productLine[i].typeid;
+            string comid = play.companyManage.companies[i].typeid;
             if (com.Contains(comid))
             { continue; }
             BuildChangeSllotItem comItem = item.Instantiate();
@@ -89,7 +89,7 @@ public class BuildChangeSllot : PopupUIbase
             {
                 if (play.collect.UseItem("100", 1))
                 {
-                    play.myPLine.GetComById(comid).AddMaxBuildNum();
+                    play.companyManage.GetComById(comid).AddMaxBuildNum();
                 }
                 HideView();
             });

@@ -100,7 +100,7 @@ public class BuildPanel : BaseGmManage
 	private Text labDes;
 
 	/// <summary>
-	/// Refresh is only set by InitBuyView or InitSellOrSellView, so calling this before either has
+	/// Refresh is only set by InitBuyView or InitSellOrAllotView, so calling this before either has
 	/// run throws.
 	/// </summary>
 	public override void RefreshView()
@@ -173,16 +173,16 @@ public class BuildPanel : BaseGmManage
 	/// <summary>
 	/// Builds the list of owned houses, each with a sell and an allot action.
 	/// </summary>
-	public void InitSellOrSellView()//房产   卖  改
+	public void InitSellOrAllotView()//房产   卖  改
 	{
         // Registered on every call so that closing the allot panel redraws this list with the new
         // assignment.
-        sllotPanel.OnHideViewCallback(InitSellOrSellView);
+        sllotPanel.OnHideViewCallback(InitSellOrAllotView);
         if (play == null)
         {
             play = GetObject<PlayerInfo>();
         }
-		Refresh = InitSellOrSellView;
+		Refresh = InitSellOrAllotView;
 		buildItem.HideAll();
 		labTitle.text = "房产";
         togAttention.gameObject.SetActive(false);
@@ -200,7 +200,7 @@ public class BuildPanel : BaseGmManage
 			// Treats both null and empty as an unassigned house; any other value must be a key in
 			// the company data.
 			string com = temp.Com == string.Empty || temp.Com == null ? "闲置" : xmldata[temp.Com]["name"] +"公司";
-			item.InitShowSell(Icons[icon - 1], room, address, price,com, () => { ObjectManage.GM.GetObject<HintPanel>().ShowHint("提示", "无住处的员工将在次日辞职，\n出售后将抽取" + play.buildManage.houseFee + "%的中介费\n是否确实出售", new string[] { "取消", "确定" }, () => { ObjectManage.GM.GetObject<HintPanel>().HideView(); }, () => { ObjectManage.GM.GetObject<HintPanel>().HideView(); play.buildManage.SellBuildData(temp); InitSellOrSellView(); }); },()=>{ sllotPanel.ShowPanelView(temp); InitSellOrSellView(); });
+			item.InitShowSell(Icons[icon - 1], room, address, price,com, () => { ObjectManage.GM.GetObject<HintPanel>().ShowHint("提示", "无住处的员工将在次日辞职，\n出售后将抽取" + play.buildManage.houseFee + "%的中介费\n是否确实出售", new string[] { "取消", "确定" }, () => { ObjectManage.GM.GetObject<HintPanel>().HideView(); }, () => { ObjectManage.GM.GetObject<HintPanel>().HideView(); play.buildManage.SellBuildData(temp); InitSellOrAllotView(); }); },()=>{ sllotPanel.ShowPanelView(temp); InitSellOrAllotView(); });
 		}
 		// The empty-list hint shows only when nothing is owned.
 		labDes.gameObject.SetActive(play.buildManage.GetBuildData().BuyID.Count == 0);

@@ -171,7 +171,7 @@ public class BulidManage {
         // An empty company id unassigns the house with no limit check; any other id must stay
         // under that company's GetBuildMaxNum.
         if (com != string.Empty) {
-            var buildNum = play.myPLine.GetComById(com).GetBuildMaxNum();
+            var buildNum = play.companyManage.GetComById(com).GetBuildMaxNum();
             var comNum = GetComBuildNum(com);
             if (buildNum > comNum) {
                 build.Com = com;

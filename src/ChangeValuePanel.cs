@@ -357,7 +357,7 @@ public class ChangeValuePanel : PopupUIbase
             OnRefresh();
     }
 
-    public void ShowRaw(string name,StockInfo stock,bool isSell=false)
+    public void ShowStock(string name,StockInfo stock,bool isSell=false)
     {
         Commpanylab.SetActive(false);
         SetTotalMoney = DefaultSetTotalMoney;

@@ -86,14 +86,14 @@ public class CommpanyList : BaseGmManage
 
         listItem.Clear();
         OnRefresh = null;
-        for (int i = 0; i < player.myPLine.productLine.Count; i++)
+        for (int i = 0; i < player.companyManage.companies.Count; i++)
         {
             GameObject item = GameObject.Instantiate(prefabCommpany);
             item.transform.SetParent(prefabCommpany.transform.parent, false);
             // Places each new item before the last two children, so the template and the create
             // button stay at the end.
             item.transform.SetSiblingIndex(item.transform.parent.childCount - 2);
-            initCommpanyItem(item.transform, player.myPLine.productLine[i]);
+            initCommpanyItem(item.transform, player.companyManage.companies[i]);
             item.SetActive(true);
             listItem.Add(item);
         }

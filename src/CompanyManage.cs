@@ -7,54 +7,54 @@ using UnityEngine.Events;
 /// Owns the player's companies; lookups match on typeid, so each type is treated as unique.
 /// </summary>
 public class CompanyManage {
-    public List<Company> productLine;
+    public List<Company> companies;
     PlayerInfo play;
     public CompanyManage(PlayerInfo player,Google.Protobuf.Collections.RepeatedField<CompanyData> data) {
         play = player;
-        productLine = new List<Company>();
+        companies = new List<Company>();
         for (int i = 0; i < data.Count; i++) {
             var ind = new Company(data[i],play);
-            productLine.Add(ind);
+            companies.Add(ind);
         }
     }
     public CompanyManage(PlayerInfo player) {
         play = player;
-        productLine = new List<Company>();
+        companies = new List<Company>();
     }
     public List<CompanyData> Save() {
         var list = new List<CompanyData>();
-        for (int i = 0; i < productLine.Count; i++) {
-            CompanyData data = productLine[i].Save();
+        for (int i = 0; i < companies.Count; i++) {
+            CompanyData data = companies[i].Save();
 
             list.Add(data);
         }
         return list;
     }
     public void AddIndustry(Company ind) {
-        productLine.Add(ind);
+        companies.Add(ind);
     }
     public bool isHaveTypeCom(string typeid) {
-        for (int i = 0; i < productLine.Count; i++) {
-            if (productLine[i].typeid == typeid) return true;
+        for (int i = 0; i < companies.Count; i++) {
+            if (companies[i].typeid == typeid) return true;
         }
         return false;
     }
     public void AccountsAllIndustry() {
-        for (int i = 0; i < productLine.Count; i++) {
+        for (int i = 0; i < companies.Count; i++) {
             // Settlement runs before the staff check, and any staff beyond GetCanStaffs are then
             // let go.
-            productLine[i].AettleAccounts();
-            var hav = productLine[i].GetAllStaff();
-            var can = productLine[i].GetCanStaffs();
+            companies[i].AettleAccounts();
+            var hav = companies[i].GetAllStaff();
+            var can = companies[i].GetCanStaffs();
             if (hav > can) {
-                productLine[i].SetStaffLeave(hav, can);
+                companies[i].SetStaffLeave(hav, can);
             }
         }
     }
-    public double GetAllMinMoney() {
+    public double GetAllCompanyMoney() {
         double num = 0;
-        for (int i = 0; i < productLine.Count; i++) {
-            num += productLine[i].money;
+        for (int i = 0; i < companies.Count; i++) {
+            num += companies[i].money;
         }
         return num;
     }
@@ -63,8 +63,8 @@ public class CompanyManage {
     /// dereference the result directly.
     /// </summary>
     public Company GetComById(string id) {
-        for (int i = 0; i < productLine.Count; i++) {
-            if (productLine[i].typeid == id) return productLine[i];
+        for (int i = 0; i < companies.Count; i++) {
+            if (companies[i].typeid == id) return companies[i];
         }
         return null;
     }

@@ -58,7 +58,7 @@ public class CreateComPanel : PopupUIbase
 
             int money = config[Nowselect]["minmoney"].StringToInt();
             // Only one company of each type is allowed.
-            if (GetObject<PlayerInfo>().myPLine.isHaveTypeCom(Nowselect))
+            if (GetObject<PlayerInfo>().companyManage.isHaveTypeCom(Nowselect))
             {
                 GetObject<HintPanel>().ShowHint("提示", "无法创办同类型公司", new string[] { "确定" }, new UnityAction[] { () => { GetObject<HintPanel>().HideView(); } });
                 return;
@@ -75,7 +75,7 @@ public class CreateComPanel : PopupUIbase
                 return;
             }
             Company industry = new Company(player, Nowselect);
-            player.myPLine.AddIndustry(industry);
+            player.companyManage.AddIndustry(industry);
             player.fixedMoney = 0;
             GameCenter.Single.commpanyList.RefreshList();
             HideView();

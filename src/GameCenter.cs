@@ -322,9 +322,9 @@ public class GameCenter : BaseGmManage
     {
         frameTick++;
         homeFrame.SetImageFillAmount(frameTick * timeRate + (float)nowTick / adayTime);
-        for (int i = 0; i < player.myPLine.productLine.Count; i++)
+        for (int i = 0; i < player.companyManage.companies.Count; i++)
         {
-            player.myPLine.productLine[i].OnFarem(timeRate);
+            player.companyManage.companies[i].OnFarem(timeRate);
         }
     }
 
@@ -336,7 +336,7 @@ public class GameCenter : BaseGmManage
         player.GetMoney(MyConvert.StringToInt(Default["start_money"]["value"]));
 
         Company coffeeComany = new Company(player, "1");
-        player.myPLine.AddIndustry(coffeeComany);
+        player.companyManage.AddIndustry(coffeeComany);
 
         player.fixedMoney = 0;
         PlayerPrefs.DeleteAll();

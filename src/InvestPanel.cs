@@ -69,7 +69,7 @@ public class InvestPanel : BaseGmManage
 		btnBuild.onClick_AddListener(()=> {
             if (play.unLockManage.GetUnLockState("6", true))
 			{
-				buildPanel.InitSellOrSellView();
+				buildPanel.InitSellOrAllotView();
 				play.unLockManage.SetShowFirstTips("2");
 				SetButtonPanel( false);
 			}

@@ -303,8 +303,8 @@ public class ManagerManage
                 // someone who has left.
                 if (manager.Com != string.Empty && manager.Com != null)
                 {
-                    play.myPLine.GetComById(manager.Com).manager.Id = string.Empty;
-                    play.myPLine.GetComById(manager.Com).manager.Com = string.Empty;
+                    play.companyManage.GetComById(manager.Com).manager.Id = string.Empty;
+                    play.companyManage.GetComById(manager.Com).manager.Com = string.Empty;
                 }
             }
         }

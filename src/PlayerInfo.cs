@@ -16,13 +16,13 @@ public class PlayerInfo : BaseInter {
     /// </summary>
     public double fixedMoney {
         // The setter ignores the value given: fixed money is always recomputed from the
-        // industries' minimum money.
+        // companies' money.
         get {
             return fixedmoney;
         }
         set {
             fixedmoney = 0;
-            fixedmoney += myPLine.GetAllMinMoney();
+            fixedmoney += companyManage.GetAllCompanyMoney();
             // The change event is queued on TickManage instead of raised now, so listeners run
             // later from that queue.
             TickManage.queueAction.Enqueue(() => {
@@ -60,7 +60,7 @@ public class PlayerInfo : BaseInter {
     /// <summary>
     /// 产业管理器
     /// </summary>
-    public CompanyManage myPLine;
+    public CompanyManage companyManage;
     /// <summary>
     /// 道具管理器
     /// </summary>
@@ -122,7 +122,7 @@ public class PlayerInfo : BaseInter {
         collect.AddItem("100", 10);
         auction = new Auction(this);
         hospital = new HospitalManage(this);
-        myPLine = new CompanyManage(this);
+        companyManage = new CompanyManage(this);
         setting = new SaveDataPacket.PlaySetting();
         unLockManage = new UnLockManage(this);
         awradManage = new AwardManage(this);
@@ -153,7 +153,7 @@ public class PlayerInfo : BaseInter {
         stock = new StockListClass(this, da.Stock);
         SatManage = new SATManage(this, da.Satdata);
         managers = new ManagerManage(this, da.Managers);
-        myPLine = new CompanyManage(this, da.Industry);
+        companyManage = new CompanyManage(this, da.Industry);
         horseRaceManage = new HorseRaceManage(da.HorseRace, this);
         buildManage = new BulidManage(da.BuildManage);
         message = new MessageManage(da.Message, this);
@@ -313,7 +313,7 @@ public class PlayerInfo : BaseInter {
     public void AccountOnDay() {
         SatManage.RefreshTime(time);
         time = time.AddDays(1);
-        myPLine.AccountsAllIndustry();
+        companyManage.AccountsAllIndustry();
         if (unLockManage.GetUnLockState("2")) {
             stock.Account();
         }
@@ -388,7 +388,7 @@ public class PlayerInfo : BaseInter {
         da.Warehouses.AddRange(packet.SaveData());
         da.ItemPrice.AddRange(itemPrices.Save());
         da.Stock.AddRange(stock.StockSave());
-        da.Industry.AddRange(myPLine.Save());
+        da.Industry.AddRange(companyManage.Save());
         da.Satdata = SatManage.Save();
         da.HorseRace = horseRaceManage.Save();
         da.BuildManage = buildManage.Save();

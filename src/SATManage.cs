@@ -92,7 +92,7 @@ public class SATManage {
 
         var money = record[id]["cost"].StringToInt();
         var type = record[id]["company"];
-        Company com = play.myPLine.GetComById(type);
+        Company com = play.companyManage.GetComById(type);
         // Funds are checked before the duplicate check, so a repeated request for an affordable
         // upgrade returns false without any hint.
         if (money > com.GetAllMoney()) {

@@ -129,9 +129,9 @@ public class ScienceAndTechnologyPanel : BaseGmManage
     public bool isOpen(string id)
     {
         PlayerInfo play = this.GetObject<PlayerInfo>();
-        for (int i = 0; i < play.myPLine.productLine.Count; i++)
+        for (int i = 0; i < play.companyManage.companies.Count; i++)
         {
-            if (play.myPLine.productLine[i].typeid == id)
+            if (play.companyManage.companies[i].typeid == id)
                 return true;
         }
         return false;

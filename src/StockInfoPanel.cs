@@ -55,11 +55,11 @@ public class StockInfoPanel : BaseGmManage {
         labGetPrice.text = "持仓价:" + stockinfo.getPrice.ToString("F1");
         btnBuy.onClick_RemoveAllListener();
         btnBuy.onClick_AddListener(() => {
-            GetObject<ChangeValuePanel>().ShowRaw("买入", stockinfo);
+            GetObject<ChangeValuePanel>().ShowStock("买入", stockinfo);
         });
         btnSell.onClick_RemoveAllListener();
         btnSell.onClick_AddListener(() => {
-            GetObject<ChangeValuePanel>().ShowRaw("卖出", stockinfo, true);
+            GetObject<ChangeValuePanel>().ShowStock("卖出", stockinfo, true);
         });
         float maxValue = 0;
         for (int index = 0; index < stockinfo.history.Count; index++) {

@@ -54,8 +54,8 @@ public class CompanyTests
         run.Wait(0.3f);
         Assert.Equal(8000, run.Play.flowMoney, 2);
         Assert.Equal("面包公司", run.Text(List + "Scroll View/Viewport/Content/ComItem(Clone)#2/name"));
-        Assert.Equal(30000, run.Play.myPLine.productLine[1].money);
-        Assert.Equal((run.Play.myPLine.productLine[0].money + 30000).ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
+        Assert.Equal(30000, run.Play.companyManage.companies[1].money);
+        Assert.Equal((run.Play.companyManage.companies[0].money + 30000).ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
         Assert.False(Run.Shown(Create + "btnCreate"));
     }
 
@@ -317,7 +317,7 @@ public class CompanyTests
 
     private static Company Com(Run run)
     {
-        return run.Play.myPLine.productLine[0];
+        return run.Play.companyManage.companies[0];
     }
 
     private static void Open(Run run, string path)

@@ -30,7 +30,7 @@ public class DayTests
     {
         Run run = Run.Guided();
         PlayerInfo play = run.Play;
-        Company com = play.myPLine.productLine[0];
+        Company com = play.companyManage.companies[0];
         float raws = play.packet.getNum("1001");
         float made = play.packet.getNum("2001");
         float price = play.GetItemSellPrice("2001");
@@ -55,7 +55,7 @@ public class DayTests
     {
         Run run = Run.Guided();
         PlayerInfo play = run.Play;
-        Company com = play.myPLine.productLine[0];
+        Company com = play.companyManage.companies[0];
         ProductLine line = (ProductLine)com.industry[0];
         // The shop is closed, so only the line moves the product stock.
         com.industry[1].SetStaffs(0);
@@ -93,7 +93,7 @@ public class DayTests
         Run run = Run.Guided();
         run.Days(11);
         PlayerInfo play = run.Play;
-        Company com = play.myPLine.productLine[0];
+        Company com = play.companyManage.companies[0];
         ProductLine line = (ProductLine)com.industry[0];
         // A hired manager with a 5% raw-purchase cut runs the line, appointed by his row.
         ManagerData boss = new ManagerData { Id = "1" };
@@ -125,7 +125,7 @@ public class DayTests
     {
         Run run = Run.Guided();
         PlayerInfo play = run.Play;
-        Company com = play.myPLine.productLine[0];
+        Company com = play.companyManage.companies[0];
         Market shop = (Market)com.industry[1];
         // The line is stopped, so only the shop moves the product stock.
         com.industry[0].SetStaffs(0);
@@ -153,7 +153,7 @@ public class DayTests
     {
         Run run = Run.Guided();
         PlayerInfo play = run.Play;
-        Company com = play.myPLine.productLine[0];
+        Company com = play.companyManage.companies[0];
         // No raws or products, so wages are the only charge; eight idle staff more than the rooms hold.
         play.packet.ClearItem("1001");
         play.packet.ClearItem("2001");
@@ -177,7 +177,7 @@ public class DayTests
     {
         Run run = Run.Guided();
         PlayerInfo play = run.Play;
-        Company com = play.myPLine.productLine[0];
+        Company com = play.companyManage.companies[0];
         // Everyone idle, both of the company's raws and its product in stock, 100 left.
         com.industry[0].SetStaffs(0);
         com.industry[1].SetStaffs(0);

@@ -56,17 +56,17 @@ public class HomeTests
         run.Click("GameCenter/ChangeValuePanel(Clone)/OK");
         run.Wait(4);
         Assert.Equal("8.00万", run.Text(Run.Home + "Head/Box/lab2/NowMoney"));
-        Assert.Equal(run.Play.myPLine.productLine[0].money.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
-        Assert.True(run.Play.myPLine.productLine[0].money > 30000);
+        Assert.Equal(run.Play.companyManage.companies[0].money.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
+        Assert.True(run.Play.companyManage.companies[0].money > 30000);
 
         // tens of millions, then a change below a hundredth of it: both labels still reach it
         run.Do("focus off");
-        run.Play.myPLine.productLine[0].GetMoney(5e7);
+        run.Play.companyManage.companies[0].GetMoney(5e7);
         run.Play.GetMoney(5e7);
         run.Wait(5);
         run.Play.GetMoney(150);
         run.Wait(0.5f);
-        run.Play.myPLine.productLine[0].GetMoney(150);
+        run.Play.companyManage.companies[0].GetMoney(150);
         run.Wait(1);
         Assert.Equal(run.Play.flowMoney.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab2/NowMoney"));
         Assert.Equal(run.Play.fixedMoney.ToUnitString("F2"), run.Text(Run.Home + "Head/Box/lab1/AllMoney"));
@@ -93,7 +93,7 @@ public class HomeTests
     public void NoticesPopForEventsAndTheHouseToggleDecidesListingNotices()
     {
         Run run = Run.Guided();
-        run.Play.myPLine.productLine[0].money = 100; // arranged: too little left for the day's wages
+        run.Play.companyManage.companies[0].money = 100; // arranged: too little left for the day's wages
         run.Play.hospital.hosHp = 150; // arranged: the father's HP below a fifth
         List<string> shown = Notices(run, 8);
         Assert.Contains("咖啡公司资金已为负数，请尽快注资", shown);

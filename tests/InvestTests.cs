@@ -256,7 +256,7 @@ public class InvestTests
         run.Click(Slots);
         run.Wait(0.3f);
         Assert.Equal("拥有数量:9", run.Text(Lots + "/price"));
-        Assert.Equal(3, run.Play.myPLine.GetComById("1").GetBuildMaxNum());
+        Assert.Equal(3, run.Play.companyManage.GetComById("1").GetBuildMaxNum());
     }
 
     [Fact]

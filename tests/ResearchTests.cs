@@ -11,7 +11,7 @@ public class ResearchTests
     public void ResearchIsPaidByTheCompanyAndRaisesItsLevelAfterItsDays()
     {
         Run run = Run.Guided();
-        Company coffee = run.Play.myPLine.GetComById("1");
+        Company coffee = run.Play.companyManage.GetComById("1");
         run.Click(Run.Home + "Buttons/btnDevelopment");
         run.Answer("确定");
         run.Click(Panel + "KindListView/Viewport/Content/Item(Clone)");

@@ -59,7 +59,7 @@ public class StartTests
         Assert.Equal(Unit.StartTime, run.Play.GameTime());
         Assert.Equal(new XmlData("DefaultValue")["start_money"]["value"], run.Play.flowMoney.ToString());
         Assert.Equal("10.00万", run.Text(Run.Home + "Head/Box/lab2/NowMoney"));
-        Assert.Equal("1", run.Play.myPLine.productLine.Single().typeid);
+        Assert.Equal("1", run.Play.companyManage.companies.Single().typeid);
         Assert.Equal(new XmlData("Company")["1"]["name"] + "公司", run.Text(ComName));
         Assert.True(Run.Shown(Tip));
         Assert.Equal(Player.Find(Run.Company).transform.position, Player.Find(Tip).transform.position);
@@ -282,7 +282,7 @@ public class StartTests
         {
             play.GameTime(),
             play.flowMoney,
-            string.Join(";", play.myPLine.productLine.Select(c => c.name + c.typeid + " staff " + c.GetAllStaff() + " lines " + c.industry.Count + " houses " + c.companyData.MaxBuild)),
+            string.Join(";", play.companyManage.companies.Select(c => c.name + c.typeid + " staff " + c.GetAllStaff() + " lines " + c.industry.Count + " houses " + c.companyData.MaxBuild)),
             string.Join(";", play.stock.StockSave()),
             play.buildManage.Save(),
             string.Join(";", play.message.message),
