@@ -19,25 +19,25 @@ public class CommpanyList : BaseGmManage
     public Sprite[] comIcon;
     UnityAction OnRefresh;
 
-    void initCommpanyItem(Transform item,Company industry)
+    void initCommpanyItem(Transform item,Company company)
     {
         Text labName = item.Find("name").GetComponent<Text>();
         Text labProPerty = item.Find("Property").GetComponent<Text>();
-        labName.text = industry.name;
-        labProPerty.text = "可用资产:" + industry.money;
+        labName.text = company.name;
+        labProPerty.text = "可用资产:" + company.money;
         ButtonExtend btn = item.Find("Button").GetComponent<ButtonExtend>();
         btn.onClick_AddListener(() => {
 
             GameCenter.Single.HideAllPanel();
-            GameCenter.Single.industryInfo.InitIndustry(industry);
+            GameCenter.Single.industryInfo.InitIndustry(company);
         });
         // Each item adds its own label update to the shared delegate; RefreshList clears it so
         // destroyed items are not updated.
         OnRefresh += () => {
-            labProPerty.text = "可用资产:"+ (industry.money*0.0001).ToString("F2")+"万";
+            labProPerty.text = "可用资产:"+ (company.money*0.0001).ToString("F2")+"万";
         };
         // Type ids start at 1, and comIcon is indexed from 0.
-        item.Find("Image").GetComponent<Image>().sprite = comIcon[industry.companyData.Typeid.StringToInt() - 1];
+        item.Find("Image").GetComponent<Image>().sprite = comIcon[company.companyData.Typeid.StringToInt() - 1];
     }
     IEnumerator StartRefresh()
     {

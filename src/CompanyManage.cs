@@ -13,8 +13,8 @@ public class CompanyManage {
         play = player;
         companies = new List<Company>();
         for (int i = 0; i < data.Count; i++) {
-            var ind = new Company(data[i],play);
-            companies.Add(ind);
+            var company = new Company(data[i],play);
+            companies.Add(company);
         }
     }
     public CompanyManage(PlayerInfo player) {
@@ -30,8 +30,8 @@ public class CompanyManage {
         }
         return list;
     }
-    public void AddIndustry(Company ind) {
-        companies.Add(ind);
+    public void AddCompany(Company company) {
+        companies.Add(company);
     }
     public bool isHaveTypeCom(string typeid) {
         for (int i = 0; i < companies.Count; i++) {
@@ -39,7 +39,7 @@ public class CompanyManage {
         }
         return false;
     }
-    public void AccountsAllIndustry() {
+    public void AccountsAllCompany() {
         for (int i = 0; i < companies.Count; i++) {
             // Settlement runs before the staff check, and any staff beyond GetCanStaffs are then
             // let go.

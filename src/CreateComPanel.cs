@@ -74,8 +74,8 @@ public class CreateComPanel : PopupUIbase
                  GetObject<HintPanel>().ShowHint("提示", "个人资金不足，无法创办", new string[] { "前往获取", "确定" }, new UnityAction[] { () => { GameCenter.Single.ShowBarPanel(); GetObject<HintPanel>().HideView(); }, () => { GetObject<HintPanel>().HideView(); } });
                 return;
             }
-            Company industry = new Company(player, Nowselect);
-            player.companyManage.AddIndustry(industry);
+            Company company = new Company(player, Nowselect);
+            player.companyManage.AddCompany(company);
             player.fixedMoney = 0;
             GameCenter.Single.commpanyList.RefreshList();
             HideView();

@@ -336,7 +336,7 @@ public class GameCenter : BaseGmManage
         player.GetMoney(MyConvert.StringToInt(Default["start_money"]["value"]));
 
         Company coffeeComany = new Company(player, "1");
-        player.companyManage.AddIndustry(coffeeComany);
+        player.companyManage.AddCompany(coffeeComany);
 
         player.fixedMoney = 0;
         PlayerPrefs.DeleteAll();

@@ -313,7 +313,7 @@ public class PlayerInfo : BaseInter {
     public void AccountOnDay() {
         SatManage.RefreshTime(time);
         time = time.AddDays(1);
-        companyManage.AccountsAllIndustry();
+        companyManage.AccountsAllCompany();
         if (unLockManage.GetUnLockState("2")) {
             stock.Account();
         }
